@@ -8,12 +8,6 @@ using UnityEngine;
 
 namespace CorpseHarvest
 {
-    internal enum HarvestKnifeKind
-    {
-        BareHand,
-        Tagged
-    }
-
     /// <summary>
     /// Harvest-knife detection + backpack tagging: the harvest knife is ONLY the knife the player
     /// tagged (m_customData); no tagged knife → bare-hand.

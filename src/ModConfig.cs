@@ -54,6 +54,8 @@ namespace CorpseHarvest
 
         public static ConfigEntry<bool> AutoLootEnabled;
         public static ConfigEntry<int> AutoLootSkillLevel;
+        public static ConfigEntry<bool> PickablesToInventory;
+        public static ConfigEntry<string> PickablesToInventoryExcluded;
 
         public static ConfigEntry<bool> FreshnessEnabled;
         public static ConfigEntry<float> FreshDurationFraction;
@@ -268,6 +270,16 @@ namespace CorpseHarvest
                 "Knives skill level required to unlock Auto Loot.\nAuto Loot가 켜지는 데 필요한 Knives 기술 레벨입니다.",
                 synced: true, acceptableValues: new AcceptableValueRange<int>(0, 100));
             ConfigDisplayLocalization.Register(AutoLootSkillLevel, "자동 습득 필요 기술 레벨 (Auto Loot Skill Level)");
+
+            PickablesToInventory = cfg.BindConfig("Auto Loot", "Pickables To Inventory", true,
+                "Picking a pickable (berries, mushrooms, flint, bone piles, ...) puts its loot straight into your inventory instead of dropping it on the ground. Only what doesn't fit (space or carry weight) is dropped where it was picked.\n채집물(열매, 버섯, 부싯돌, 뼈 더미 등)을 주우면 전리품이 바닥에 떨어지지 않고 바로 인벤토리로 들어갑니다. 공간이나 무게 때문에 들어가지 못한 만큼만 주운 자리에 떨어집니다.",
+                synced: true);
+            ConfigDisplayLocalization.Register(PickablesToInventory, "채집물 인벤토리로 (Pickables To Inventory)");
+
+            PickablesToInventoryExcluded = cfg.BindConfig("Auto Loot", "Pickables To Inventory Excluded", "",
+                "Comma-separated prefab names of pickables that keep the vanilla ground drop even when Pickables To Inventory is on (e.g. 'RaspberryBush, Pickable_Flint').\nPickables To Inventory가 켜져 있어도 바닐라처럼 바닥에 떨어뜨릴 채집물 프리팹 이름을 쉼표로 구분해 적습니다(예: 'RaspberryBush, Pickable_Flint').",
+                synced: true);
+            ConfigDisplayLocalization.Register(PickablesToInventoryExcluded, "채집물 인벤토리 제외 목록 (Pickables To Inventory Excluded)");
 
             FreshnessEnabled = cfg.BindConfig("Freshness", "Freshness Enabled", true,
                 "Corpses lose freshness over their lifetime, reducing harvest yield (not the trophy). Freshness stays 100% for the first Fresh Duration Fraction of Corpse Lifetime, then eases down to Freshness Min Yield by the time the corpse would rot away.\n시체는 유지되는 시간 동안 신선도를 잃으며, 이에 따라 해체 수확량이 줄어듭니다(트로피는 제외). 신선도는 Corpse Lifetime 중 Fresh Duration Fraction 비율까지는 100%로 유지되고, 그 뒤로 시체가 썩을 때까지 서서히 Freshness Min Yield로 줄어듭니다.",

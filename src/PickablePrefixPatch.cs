@@ -53,7 +53,7 @@ internal static class Pickable_Drop_Patch
         // Harmony skips the original Drop when a prefix returns false, so a successful intercept
         // suppresses the ground spawn.
         return !PickableToInventory.TryIntercept(
-            __instance.gameObject.name,
+            Utils.GetPrefabName(__instance.gameObject),
             PickableToInventory.ContextSenderPeerId,
             prefab, stack, position);
     }
@@ -94,7 +94,7 @@ internal static class PickableItem_Drop_Patch
         // The spawn point for any surplus is raised 0.2 above the object.
         Vector3 position = __instance.transform.position + Vector3.up * 0.2f;
         return !PickableToInventory.TryIntercept(
-            __instance.gameObject.name,
+            Utils.GetPrefabName(__instance.gameObject),
             PickableToInventory.ContextSenderPeerId,
             __instance.m_itemPrefab.gameObject,
             stack,

@@ -1,8 +1,8 @@
 /*
  * Hooks the ragdoll lifecycle so that each corpse carries a CorpseInteraction. Awake attaches the
- * component, Setup passes it the death facts, and DestroyNow applies expiry loot to a corpse that
- * is still harvestable when it disappears. Two display patches add text for tagged knives and for
- * bone piles.
+ * component, Setup passes it the death facts, SpawnLoot holds the loot until spawning is allowed,
+ * and DestroyNow applies expiry loot to a corpse that is still harvestable when it disappears.
+ * Two display patches add text for tagged knives and for bone piles.
  */
 using HarmonyLib;
 using UnityEngine;
@@ -45,6 +45,20 @@ namespace CorpseHarvest
             // Stores the drop component and creature level from Setup's arguments on the corpse
             // for the later harvest.
             corpse.StampDeathInfo(characterDrop, level);
+        }
+    }
+
+    /// <summary>
+    /// Holds a corpse's loot until spawning is allowed: the original SpawnLoot runs only for a ragdoll
+    /// without a CorpseInteraction or one whose SpawnAllowed is set.
+    /// </summary>
+    [HarmonyPatch(typeof(Ragdoll), "SpawnLoot")]
+    internal static class Ragdoll_SpawnLoot_Patch
+    {
+        private static bool Prefix(Ragdoll __instance)
+        {
+            CorpseInteraction corpse = __instance.GetComponent<CorpseInteraction>();
+            return corpse == null || corpse.SpawnAllowed;
         }
     }
 
