@@ -36,12 +36,18 @@ namespace Example
             Paths.ConfigPath = Path.Combine(workDir, "BepInEx", "config");
             Directory.CreateDirectory(Paths.ConfigPath);
 
-            _pluginObject = new GameObject("BepInEx_Manager");
-            Plugin = _pluginObject.AddComponent<CorpseHarvest.Plugin>();
-
+            LoadPlugin();
             World.Build();
             PrefabManager.RaiseVanillaPrefabsAvailable();
             Frame();
+        }
+
+        /// <summary>Loads the plug-in as BepInEx does: a GameObject with the plug-in's component.</summary>
+        public void LoadPlugin()
+        {
+            _pluginObject = new GameObject("BepInEx_Manager");
+            Plugin = _pluginObject.AddComponent<CorpseHarvest.Plugin>();
+            Quit = false;
         }
 
         // ---------------------------------------------------------------- frames
@@ -160,7 +166,7 @@ namespace Example
             }
             Collider best = null;
             float bestDistance = float.MaxValue;
-            Vector3 eye = Player.transform.position + Vector3.up * 1.6f;
+            Vector3 eye = Player.GetEyePoint();
             foreach (Collider c in UnityEngine.Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
             {
                 if (c.gameObject.layer == LayerMask.NameToLayer("ragdoll")) continue;
@@ -180,6 +186,9 @@ namespace Example
                 return;
             }
             Player.SetLookDir((best.bounds.center - eye).normalized);
+            // The game finds the hovered object in the player's update, which runs after the
+            // plug-in's this frame; a second frame lets the plug-in see it.
+            Frame();
             Frame();
             Console.WriteLine($"aiming at {NameOf(best.transform)} ({bestDistance:0.0} m)");
         }

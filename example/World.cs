@@ -172,7 +172,7 @@ namespace Example
             var bones = Item("BoneFragments", "$item_bonefragments", ItemDrop.ItemData.ItemType.Material, 0.5f, 50);
             Knife("KnifeFlint", "$item_knife_flint", 8f, 8f, 100f, Effects(knifeHit));
             Knife("KnifeCopper", "$item_knife_copper", 12f, 12f, 150f, Effects(knifeHit));
-            var berries = Item("Raspberry", "$item_raspberries", ItemDrop.ItemData.ItemType.Consumable, 0.1f, 50);
+            var berries = Item("Raspberry", "$item_raspberries", ItemDrop.ItemData.ItemType.Consumable, 0.25f, 50);
             var flint = Item("Flint", "$item_flint", ItemDrop.ItemData.ItemType.Material, 1f, 50);
 
             var bloodFx = Effects(bloodHit, hitSound);

@@ -276,23 +276,23 @@ public class CorpseInteraction : MonoBehaviour, Hoverable, Interactable
     // ------------------------------------------------------- decay timer
 
     /// <summary>
-    /// Yield multiplier (0..1): FreshnessMinYield right after death, rising
-    /// linearly to 1 once the remaining lifetime drops to FreshDurationFraction
-    /// of the lifetime. Returns 1 when freshness is disabled.
+    /// Yield multiplier (0..1): 1 for the first FreshDurationFraction of the
+    /// lifetime after death, then easing linearly down to FreshnessMinYield
+    /// when the corpse would rot. Returns 1 when freshness is disabled.
     /// </summary>
     public float ComputeFreshness()
     {
         if (ModConfig.FreshnessEnabled == null || !ModConfig.FreshnessEnabled.Value) return 1f;
 
         float lifetime = Mathf.Max(1f, ModConfig.CorpseLifetime.Value);
-        float remaining = ComputeRemainingLifetime(out _, out _);
+        ComputeRemainingLifetime(out float elapsed, out _);
 
         float freshFraction = Mathf.Clamp01(ModConfig.FreshDurationFraction.Value);
         float freshEnd = lifetime * freshFraction;
-        if (remaining <= freshEnd) return 1f;   // full yield
+        if (elapsed <= freshEnd) return 1f;   // full yield
 
         float decaySpan = Mathf.Max(0.001f, lifetime - freshEnd);
-        float decayed = Mathf.Clamp01((remaining - freshEnd) / decaySpan);
+        float decayed = Mathf.Clamp01((elapsed - freshEnd) / decaySpan);
         float minYield = Mathf.Clamp01(ModConfig.FreshnessMinYield.Value);
         return Mathf.Lerp(1f, minYield, decayed);
     }

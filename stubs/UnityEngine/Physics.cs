@@ -1,0 +1,333 @@
+// Stand-in for the Unity engine: colliders (bounds, closest points, ray tests computed from the
+// transform), Rigidbody (state only, no simulation), Physics queries and LayerMask.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+    }
+
+    public class Collider : Component
+    {
+        bool e_enabled = true;
+        public bool enabled { get => e_enabled; set => e_enabled = value; }
+        public bool isTrigger { get; set; }
+        public PhysicsMaterial sharedMaterial { get; set; }
+        public Rigidbody attachedRigidbody
+        {
+            get { for (var t = transform; t is not null; t = t.parent) { var rb = t.GetComponent<Rigidbody>(); if (rb is not null) return rb; } return null; }
+        }
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public virtual Vector3 ClosestPoint(Vector3 position) => transform.position;
+        internal virtual bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 normal) { t = 0; normal = Vector3.zero; return false; }
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!RayTest(ray.origin, ray.direction, out float t, out Vector3 n) || t > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = this };
+            return true;
+        }
+
+        // Oriented box helpers (local center and size through the transform).
+        internal Bounds BoxBounds(Vector3 c, Vector3 size)
+        {
+            var tr = transform; var e = size * 0.5f;
+            var b = new Bounds(tr.TransformPoint(c), Vector3.zero);
+            for (int i = 0; i < 8; i++) b.Encapsulate(tr.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
+            return b;
+        }
+        internal Vector3 BoxClosest(Vector3 c, Vector3 size, Vector3 p)
+        {
+            var tr = transform; var e = size * 0.5f;
+            var l = tr.InverseTransformPoint(p);
+            return tr.TransformPoint(Vector3.Min(Vector3.Max(l, c - e), c + e));
+        }
+        // Slab test in local space; a ray starting inside does not hit (as in the engine).
+        internal bool BoxRay(Vector3 c, Vector3 size, Vector3 o, Vector3 d, out float t, out Vector3 normal)
+        {
+            var tr = transform; var e = size * 0.5f;
+            Vector3 lo = tr.InverseTransformPoint(o), ld = tr.InverseTransformVector(d), mn = c - e, mx = c + e;
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; int axis = -1; float sign = 0;
+            t = 0; normal = Vector3.zero;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(ld[i]) < 1e-12f) { if (lo[i] < mn[i] || lo[i] > mx[i]) return false; continue; }
+                float t1 = (mn[i] - lo[i]) / ld[i], t2 = (mx[i] - lo[i]) / ld[i];
+                float s = -1f;
+                if (t1 > t2) { (t1, t2) = (t2, t1); s = 1f; }
+                if (t1 > tmin) { tmin = t1; axis = i; sign = s; }
+                if (t2 < tmax) tmax = t2;
+                if (tmin > tmax) return false;
+            }
+            if (axis < 0 || tmin < 0) return false;
+            t = tmin;
+            var ln = Vector3.zero; ln[axis] = sign;
+            var ls = tr.lossyScale;
+            normal = tr.TransformDirection(new Vector3(ln.x / NonZero(ls.x), ln.y / NonZero(ls.y), ln.z / NonZero(ls.z))).normalized;
+            return true;
+        }
+        static float NonZero(float v) => Math.Abs(v) < 1e-12f ? 1e-12f : v;
+        internal static bool SphereRay(Vector3 c, float r, Vector3 o, Vector3 d, out float t)
+        {
+            Vector3 m = o - c; float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
+            t = 0;
+            if (cc <= 0f || b > 0f) return false;
+            float disc = b * b - cc;
+            if (disc < 0) return false;
+            t = -b - MathF.Sqrt(disc);
+            return t >= 0;
+        }
+        internal static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)
+        {
+            var ab = b - a; float l = ab.sqrMagnitude;
+            return l < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
+        }
+    }
+
+    public sealed class PhysicsMaterial : Object
+    {
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+        public float bounciness { get; set; }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        public override Bounds bounds => BoxBounds(center, size);
+        public override Vector3 ClosestPoint(Vector3 position) => BoxClosest(center, size, position);
+        internal override bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 n) => BoxRay(center, size, o, d, out t, out n);
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        Vector3 WorldCenter => transform.TransformPoint(center);
+        float WorldRadius { get { var s = transform.lossyScale; return radius * Mathf.Max(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
+        public override Bounds bounds => new Bounds(WorldCenter, Vector3.one * (2f * WorldRadius));
+        public override Vector3 ClosestPoint(Vector3 position)
+        {
+            Vector3 c = WorldCenter, d = position - c; float r = WorldRadius;
+            return d.sqrMagnitude <= r * r ? position : c + d.normalized * r;
+        }
+        internal override bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 n)
+        {
+            n = Vector3.zero;
+            if (!SphereRay(WorldCenter, WorldRadius, o, d, out t)) return false;
+            n = (o + d * t - WorldCenter).normalized;
+            return true;
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1; // 0 X, 1 Y, 2 Z
+
+        // World segment end points and radius.
+        void World(out Vector3 a, out Vector3 b, out float r)
+        {
+            var tr = transform; var s = tr.lossyScale;
+            int i = Mathf.Clamp(direction, 0, 2);
+            float sa = Math.Abs(s[i]), so = Math.Max(Math.Abs(s[(i + 1) % 3]), Math.Abs(s[(i + 2) % 3]));
+            r = radius * so;
+            float half = Math.Max(0f, height * sa * 0.5f - r);
+            var axis = Vector3.zero; axis[i] = 1f;
+            Vector3 c = tr.TransformPoint(center), dir = tr.TransformDirection(axis);
+            a = c - dir * half; b = c + dir * half;
+        }
+        public override Bounds bounds
+        {
+            get
+            {
+                World(out var a, out var b, out float r);
+                var bb = new Bounds(a, Vector3.one * (2f * r));
+                bb.Encapsulate(new Bounds(b, Vector3.one * (2f * r)));
+                return bb;
+            }
+        }
+        public override Vector3 ClosestPoint(Vector3 position)
+        {
+            World(out var a, out var b, out float r);
+            var q = ClosestOnSegment(a, b, position); var d = position - q;
+            return d.sqrMagnitude <= r * r ? position : q + d.normalized * r;
+        }
+        internal override bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 n)
+        {
+            World(out var a, out var b, out float r);
+            t = float.PositiveInfinity; n = Vector3.zero;
+            if ((o - ClosestOnSegment(a, b, o)).sqrMagnitude <= r * r) return false;
+            if (SphereRay(a, r, o, d, out float ta)) t = Math.Min(t, ta);
+            if (SphereRay(b, r, o, d, out float tb)) t = Math.Min(t, tb);
+            var ab = b - a; float len = ab.magnitude;
+            if (len > 1e-6f)
+            {
+                var ax = ab / len; var m = o - a;
+                Vector3 dp = d - ax * Vector3.Dot(d, ax), mp = m - ax * Vector3.Dot(m, ax);
+                float qa = Vector3.Dot(dp, dp), qb = 2f * Vector3.Dot(dp, mp), qc = Vector3.Dot(mp, mp) - r * r;
+                float disc = qb * qb - 4f * qa * qc;
+                if (qa > 1e-12f && disc >= 0)
+                {
+                    float tc = (-qb - MathF.Sqrt(disc)) / (2f * qa);
+                    float s = Vector3.Dot(m + d * tc, ax);
+                    if (tc >= 0 && s >= 0 && s <= len) t = Math.Min(t, tc);
+                }
+            }
+            if (float.IsPositiveInfinity(t)) return false;
+            var p = o + d * t;
+            n = (p - ClosestOnSegment(a, b, p)).normalized;
+            return true;
+        }
+    }
+
+    // Mesh shapes are not kept: the collider stands as the box of its mesh's bounds.
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+        Bounds Local => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
+        public override Bounds bounds => BoxBounds(Local.center, Local.size);
+        public override Vector3 ClosestPoint(Vector3 position) => BoxClosest(Local.center, Local.size, position);
+        internal override bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 n) => BoxRay(Local.center, Local.size, o, d, out t, out n);
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 linearVelocity { get; set; }
+        public Vector3 velocity { get => linearVelocity; set => linearVelocity = value; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
+        public float linearDamping { get; set; }
+        public float angularDamping { get; set; } = 0.05f;
+        public Vector3 centerOfMass { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public RigidbodyInterpolation interpolation { get; set; }
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public Vector3 worldCenterOfMass => transform.position + transform.rotation * centerOfMass;
+        public void MovePosition(Vector3 position) => transform.position = position;
+        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
+        // No simulation: a force changes the velocity as one physics step would.
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            switch (mode)
+            {
+                case ForceMode.Impulse: linearVelocity += force / mass; break;
+                case ForceMode.VelocityChange: linearVelocity += force; break;
+                case ForceMode.Acceleration: linearVelocity += force * Time.fixedDeltaTime; break;
+                default: linearVelocity += force / mass * Time.fixedDeltaTime; break;
+            }
+        }
+        public void Sleep() { linearVelocity = Vector3.zero; angularVelocity = Vector3.zero; }
+        public void WakeUp() { }
+        public bool IsSleeping() => linearVelocity == Vector3.zero && angularVelocity == Vector3.zero;
+    }
+
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 4;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public const int AllLayers = ~0;
+        static readonly bool[,] s_ignore = new bool[32, 32];
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_ignore[layer1 & 31, layer2 & 31];
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { s_ignore[layer1 & 31, layer2 & 31] = ignore; s_ignore[layer2 & 31, layer1 & 31] = ignore; }
+
+        static IEnumerable<Collider> Live(int layerMask, QueryTriggerInteraction q)
+        {
+            bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            foreach (var o in Object.s_all.ToArray())
+                if (o is Collider c && !c.e_destroyed && c.enabled && (triggers || !c.isTrigger) && c.e_gameObject.activeInHierarchy
+                    && (layerMask & (1 << c.e_gameObject.layer)) != 0)
+                    yield return c;
+        }
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var hits = new List<RaycastHit>();
+            var d = direction.normalized;
+            if (d == Vector3.zero) return hits.ToArray();
+            foreach (var c in Live(layerMask, queryTriggerInteraction))
+                if (c.RayTest(origin, d, out float t, out Vector3 n) && t <= maxDistance)
+                    hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c });
+            return hits.ToArray();
+        }
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            hitInfo = default;
+            bool any = false;
+            foreach (var h in RaycastAll(origin, direction, maxDistance, layerMask, queryTriggerInteraction))
+                if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
+            return any;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var list = new List<Collider>();
+            foreach (var c in Live(layerMask, queryTriggerInteraction))
+                if ((c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) list.Add(c);
+            return list.ToArray();
+        }
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var all = OverlapSphere(position, radius, layerMask, queryTriggerInteraction);
+            int n = Math.Min(all.Length, results.Length);
+            Array.Copy(all, results, n);
+            return n;
+        }
+        public static void SyncTransforms() { }
+    }
+
+    public struct LayerMask
+    {
+        // The game project's layer settings: the engine's built-in layers and the game's own layers.
+        static readonly string[] s_layers =
+        {
+            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+            "character", "piece", "terrain", "item", "static_solid", "piece_nonsolid", "Default_small", "vehicle",
+            "ragdoll", "character_net", "effect", "hitbox", "character_trigger", "character_noenv", "viewblock", "pathblocker",
+            "blocker", "weapon", "smoke", "", "", "", "", "",
+        };
+        int m_Mask;
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_layers, layerName);
+        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_layers[layer] : "";
+        public static int GetMask(params string[] layerNames)
+        {
+            int m = 0;
+            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
+            return m;
+        }
+    }
+}
