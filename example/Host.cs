@@ -88,7 +88,7 @@ namespace Example
                 {
                     case "kill": Kill(arg, parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : 1); break;
                     case "aim": Aim(arg); break;
-                    case "use": _useHeld = true; Frame(); _useHeld = false; break;
+                    case "use": _useHeld = true; Frame(); _useHeld = false; Frame(); break;
                     case "hold": _useHeld = true; Frame(); break;
                     case "release": _useHeld = false; Frame(); break;
                     case "wait": Wait(ParseFloat(arg)); break;
@@ -100,7 +100,7 @@ namespace Example
                     case "tooltip": Tooltip(arg); break;
                     case "spawn": Spawn(arg); break;
                     case "look": Look(); break;
-                    case "lang": Localization.instance.SetLanguage(arg); Frame(); Console.WriteLine("language: " + arg); break;
+                    case "lang": Lang(arg); break;
                     case "set": Set(line.Substring(3).Trim()); break;
                     case "config": PrintConfig(); break;
                     case "quit": DoQuit(); break;
@@ -116,6 +116,18 @@ namespace Example
         private static float ParseFloat(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         private static string Plain(string richText) => Regex.Replace(richText ?? "", "<[^>]+>", "");
+
+        private void Lang(string language)
+        {
+            if (language == null)
+            {
+                Console.WriteLine("usage: lang <language>");
+                return;
+            }
+            Localization.instance.SetLanguage(language);
+            Frame();
+            Console.WriteLine("language: " + language);
+        }
 
         private void Kill(string name, int level)
         {

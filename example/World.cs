@@ -180,7 +180,7 @@ namespace Example
                 (meat, 1, 2, 1f, false), (scraps, 1, 2, 1f, false), (boarTrophy, 1, 1, 0.1f, true));
             Creature("Troll", "$enemy_troll", 600f, false, 2f, bloodFx,
                 (hide, 4, 6, 1f, false), (trollTrophy, 1, 1, 1f, true));
-            Creature("Eikthyr", "$enemy_eikthyr", 500f, true, 1.8f, bloodFx, (trollTrophy, 1, 1, 1f, false));
+            Creature("Eikthyr", "$enemy_eikthyr", 500f, true, 1.8f, bloodFx, (hide, 3, 3, 1f, false));
             Creature("Blob", "$enemy_blob", 50f, false, 0.8f, bloodFx, (scraps, 1, 1, 1f, false));
 
             var remains = NewPrefab("Pickable_ForestCryptRemains01", "piece");

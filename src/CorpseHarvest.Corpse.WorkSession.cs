@@ -21,6 +21,8 @@ namespace CorpseHarvest
         private static CorpseInteraction _corpse;
         private static Player _player;
         private static float _elapsed;
+        /// <summary>Elapsed time the session resumed from, so the grace time counts from its start.</summary>
+        private static float _resumedElapsed;
         private static float _duration;
         private static ItemDrop.ItemData _knife;
         private static float _knivesFactor;
@@ -85,6 +87,7 @@ namespace CorpseHarvest
             // example, 0.4 saved with a 10 s plan resumes at 4 s elapsed, even if the old session
             // used a different knife.
             _elapsed = Mathf.Clamp01(resumedFraction) * _duration;
+            _resumedElapsed = _elapsed;
             corpse.SuspendDecay();
 
             HarvestPose pose = DecideAndStartPose(player, out bool wasAlreadyCrouching);
@@ -138,7 +141,7 @@ namespace CorpseHarvest
 
             // Logs the animator layers once, half a second in, after the pose and arm blend have
             // had time to apply.
-            if (!_loggedAnimatorLayers && _elapsed >= 0.5f)
+            if (!_loggedAnimatorLayers && _elapsed - _resumedElapsed >= 0.5f)
             {
                 _loggedAnimatorLayers = true;
                 float blendWeight = _player.GetComponent<HarvestArmMotionRig>()?.BlendWeight ?? 0f;
@@ -218,7 +221,7 @@ namespace CorpseHarvest
 
             // Action checks start only after 0.3 s of work. The crouch-broken check also sits
             // inside this block, so it never fires when CancelOnAction is off.
-            if (ModConfig.CancelOnAction.Value && _elapsed >= ActionCancelGraceSeconds)
+            if (ModConfig.CancelOnAction.Value && _elapsed - _resumedElapsed >= ActionCancelGraceSeconds)
             {
                 string action = DetectInterruptingAction();
                 if (action != null)

@@ -19,22 +19,18 @@ namespace BepInEx
     {
         public string GUID { get; }
         public string Name { get; }
-        public Version Version { get; }
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = System.Version.TryParse(Version, out var v) ? v : null;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public string DependencyGUID { get; }
-
-        public BepInDependency(string DependencyGUID) => this.DependencyGUID = DependencyGUID;
+        public BepInDependency(string DependencyGUID) { }
     }
 
     public abstract class BaseUnityPlugin : UnityEngine.MonoBehaviour

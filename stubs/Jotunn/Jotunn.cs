@@ -28,14 +28,7 @@ namespace Jotunn.Utils
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public class NetworkCompatibilityAttribute : Attribute
     {
-        public CompatibilityLevel EnforceModOnClients { get; }
-        public VersionStrictness EnforceSameVersion { get; }
-
-        public NetworkCompatibilityAttribute(CompatibilityLevel enforceMod, VersionStrictness enforceVersion)
-        {
-            EnforceModOnClients = enforceMod;
-            EnforceSameVersion = enforceVersion;
-        }
+        public NetworkCompatibilityAttribute(CompatibilityLevel enforceMod, VersionStrictness enforceVersion) { }
     }
 }
 
@@ -43,18 +36,12 @@ namespace Jotunn.Extensions
 {
     public static class ConfigFileExtensions
     {
-        /// <summary>
-        /// Binds a setting tagged with its own ConfigurationManagerAttributes object (admin-only when
-        /// synced, with the given order and drawer).
-        /// </summary>
+        /// <summary>Binds a setting tagged with its own ConfigurationManagerAttributes object.</summary>
         public static ConfigEntry<T> BindConfig<T>(this ConfigFile config, string section, string key, T defaultValue,
             string description, bool synced = true, int? order = null, AcceptableValueBase acceptableValues = null,
             Action<ConfigEntryBase> customDrawer = null, ConfigurationManagerAttributes configAttributes = null)
         {
             var attrs = configAttributes ?? new ConfigurationManagerAttributes();
-            attrs.IsAdminOnly = synced;
-            if (order.HasValue) attrs.Order = order;
-            if (customDrawer != null) attrs.CustomDrawer = customDrawer;
             return config.Bind(section, key, defaultValue, new ConfigDescription(description, acceptableValues, attrs));
         }
     }
@@ -68,11 +55,4 @@ public sealed class ConfigurationManagerAttributes
 {
     public string DispName;
     public string Category;
-    public string Description;
-    public int? Order;
-    public bool? Browsable;
-    public bool? ReadOnly;
-    public object DefaultValue;
-    public Action<ConfigEntryBase> CustomDrawer;
-    public bool IsAdminOnly;
 }

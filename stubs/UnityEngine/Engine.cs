@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the frame loop (EngineLoop, host-only), Time, Input and KeyCode,
-// Debug and Application logging, Resources, Screen, and the scripting attributes.
+// Debug and Application logging, Resources, Screen, and the SerializeField attribute.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -64,61 +64,35 @@ namespace UnityEngine
 
     public static class Time
     {
-        static double s_time, s_unscaled, s_real;
+        static double s_time, s_real;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float time => (float)s_time;
         public static double timeAsDouble => s_time;
-        public static float unscaledTime => (float)s_unscaled;
-        public static double unscaledTimeAsDouble => s_unscaled;
-        public static float fixedTime => (float)s_time;
-        public static float realtimeSinceStartup => (float)s_real;
         public static double realtimeSinceStartupAsDouble => s_real;
         public static int frameCount { get; internal set; }
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             s_time += deltaTime;
-            s_unscaled += dt;
             s_real += dt;
         }
     }
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_nextDown = new HashSet<KeyCode>(), s_nextUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_nextDown = new HashSet<KeyCode>();
 
-        public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-        public static bool GetKey(KeyCode key) => s_held.Contains(key) || s_down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => s_held.Count > 0 || s_down.Count > 0;
-        public static bool anyKeyDown => s_down.Count > 0;
 
-        // Host API: pressed down (GetKeyDown and GetKey true) during the next RunFrame only.
+        // Host API: pressed down (GetKeyDown true) during the next RunFrame only.
         public static void SetKeyDown(KeyCode key) => s_nextDown.Add(key);
-        // Host API: holds a key (GetKey true until released; GetKeyDown/GetKeyUp on the next frame).
-        public static void SetKey(KeyCode key, bool held)
-        {
-            if (held) { if (s_held.Add(key)) s_nextDown.Add(key); }
-            else if (s_held.Remove(key)) s_nextUp.Add(key);
-        }
         internal static void BeginFrame()
         {
             s_down.UnionWith(s_nextDown); s_nextDown.Clear();
-            s_up.UnionWith(s_nextUp); s_nextUp.Clear();
         }
-        internal static void EndFrame() { s_down.Clear(); s_up.Clear(); }
+        internal static void EndFrame() { s_down.Clear(); }
     }
 
     public enum KeyCode
@@ -149,11 +123,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static bool isPlaying => true;
-        public static bool isBatchMode => true;
-        public static string version => "1.0";
-        public static string persistentDataPath => System.IO.Directory.GetCurrentDirectory();
-        public static string dataPath => System.IO.Directory.GetCurrentDirectory();
 
         // Subscribers (a log listener) get the message; without one it goes to standard error.
         internal static void Raise(string message, string stackTrace, LogType type, bool printIfUnheard)
@@ -166,58 +135,20 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Application.Raise(message?.ToString() ?? "Null", "", LogType.Log, true);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => Application.Raise(message?.ToString() ?? "Null", "", LogType.Warning, true);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Application.Raise(message?.ToString() ?? "Null", "", LogType.Error, true);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => Application.Raise(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception, true);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Application.Raise("Assertion failed", "", LogType.Assert, true); }
-        public static void Assert(bool condition, object message) { if (!condition) Application.Raise(message?.ToString() ?? "Assertion failed", "", LogType.Assert, true); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class Resources
     {
         // Every live object of the type, inactive ones (prefabs) included.
         public static Object[] FindObjectsOfTypeAll(Type type) => Object.FindAll(type);
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Array.ConvertAll(Object.FindAll(typeof(T)), o => (T)o);
     }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi => 96f;
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MinAttribute : Attribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
-    }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public int order { get; } public DefaultExecutionOrder(int order) { this.order = order; } }
 }

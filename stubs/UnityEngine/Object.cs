@@ -10,8 +10,6 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
-    public enum FindObjectsInactive { Exclude = 0, Include = 1 }
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -37,8 +35,6 @@ namespace UnityEngine
             get => this is Component c && c.e_gameObject is not null ? c.e_gameObject.e_name : e_name;
             set { if (this is Component c && c.e_gameObject is not null) c.e_gameObject.e_name = value ?? ""; else e_name = value ?? ""; }
         }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => e_id;
         public override int GetHashCode() => e_id;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && e_destroyed;
         public override string ToString() => e_destroyed ? "null" : name + " (" + GetType().FullName + ")";
@@ -50,7 +46,6 @@ namespace UnityEngine
             return xn || yn ? xn && yn : ReferenceEquals(x, y);
         }
         public static bool operator !=(Object x, Object y) => !(x == y);
-        public static implicit operator bool(Object exists) => !IsNull(exists);
 
         // ---- destroy
         public static void Destroy(Object obj) => Destroy(obj, 0f);
@@ -59,9 +54,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             s_pendingDestroy.Add((obj, Time.timeAsDouble + t));
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyImmediate(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         internal static void ProcessDestroys()
         {
@@ -109,27 +101,12 @@ namespace UnityEngine
             return list.ToArray();
         }
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Find<T>(typeof(T), false, false, sortMode);
-        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
-            => Find<T>(typeof(T), findObjectsInactive == FindObjectsInactive.Include, false, sortMode);
-        public static Object[] FindObjectsByType(Type type, FindObjectsSortMode sortMode) => Find<Object>(type, false, false, sortMode);
         public static T FindFirstObjectByType<T>() where T : Object { var a = Find<T>(typeof(T), false, true); return a.Length > 0 ? a[0] : null; }
-        public static T FindAnyObjectByType<T>() where T : Object => FindFirstObjectByType<T>();
-        public static T FindObjectOfType<T>() where T : Object => FindFirstObjectByType<T>();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None);
-        public static Object FindObjectOfType(Type type) { var a = Find<Object>(type, false, true); return a.Length > 0 ? a[0] : null; }
         internal static Object[] FindAll(Type type) => Find<Object>(type, true, false);
 
         // ---- instantiate
-        public static Object Instantiate(Object original) => Clone(original, null, true, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, (position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, (position, rotation));
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, (position, rotation));
 
         internal virtual Object CloneObject()
         {
@@ -176,7 +153,7 @@ namespace UnityEngine
         static GameObject CloneObjects(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(GameObject, GameObject)> pairs)
         {
             var dst = new GameObject(src.e_name, src.m_transform is RectTransform, false)
-            { m_activeSelf = src.m_activeSelf, layer = src.layer, tag = src.tag, hideFlags = src.hideFlags };
+            { m_activeSelf = src.m_activeSelf, layer = src.layer };
             Transform s = src.m_transform, d = dst.m_transform;
             d.m_localPosition = s.m_localPosition; d.m_localRotation = s.m_localRotation; d.m_localScale = s.m_localScale;
             if (s is RectTransform sr && d is RectTransform dr)
@@ -257,7 +234,6 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_live; // last known activeInHierarchy, for Awake/OnEnable/OnDisable
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, true) { }
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true)
         {
@@ -273,13 +249,9 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) => this.tag == tag;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => m_activeSelf && (m_transform.m_parent is null || m_transform.m_parent.e_gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -306,9 +278,6 @@ namespace UnityEngine
         {
             if (componentType == typeof(Transform)) return m_transform;
             if (componentType == typeof(RectTransform)) return m_transform as RectTransform ?? ReplaceTransform();
-            foreach (RequireComponent rq in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { rq.m_Type0, rq.m_Type1, rq.m_Type2 })
-                    if (need != null && GetComponent(need) is null) AddComponent(need);
             var c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
             if (m_live) c.Activate();
@@ -353,25 +322,10 @@ namespace UnityEngine
         List<Component> Q(Type t, int dir, bool inc, bool first) { var l = new List<Component>(); Collect(t, dir, inc, l, first); return l; }
 
         public T GetComponent<T>() => One<T>(Q(typeof(T), 0, true, true));
-        public Component GetComponent(Type type) => One<Component>(Q(type, 0, true, true));
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component is not null; }
-        public T[] GetComponents<T>() => All<T>(Q(typeof(T), 0, true, false));
-        public Component[] GetComponents(Type type) => All<Component>(Q(type, 0, true, false));
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public T GetComponentInChildren<T>(bool includeInactive = false) => One<T>(Q(typeof(T), 1, includeInactive, true));
         public Component GetComponentInChildren(Type type, bool includeInactive = false) => One<Component>(Q(type, 1, includeInactive, true));
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => All<T>(Q(typeof(T), 1, includeInactive, false));
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => All<Component>(Q(type, 1, includeInactive, false));
         public T GetComponentInParent<T>(bool includeInactive = false) => One<T>(Q(typeof(T), -1, includeInactive, true));
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => One<Component>(Q(type, -1, includeInactive, true));
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => All<T>(Q(typeof(T), -1, includeInactive, false));
-
-        public static GameObject Find(string name)
-        {
-            foreach (var o in s_all.ToArray()) if (o is GameObject g && !g.e_destroyed && g.activeInHierarchy && g.e_name == name) return g;
-            return null;
-        }
 
         internal void DestroyHierarchy()
         {
@@ -397,8 +351,6 @@ namespace UnityEngine
 
         public GameObject gameObject => e_gameObject;
         public Transform transform => e_gameObject?.m_transform;
-        public string tag { get => e_gameObject.tag; set => e_gameObject.tag = value; }
-        public bool CompareTag(string tag) => e_gameObject.tag == tag;
 
         internal virtual void Activate() => e_awoken = true;
         internal virtual void Deactivate() { }
@@ -409,39 +361,14 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => e_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => e_gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => e_gameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => e_gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => e_gameObject.GetComponents(type);
-        public void GetComponents<T>(List<T> results) => e_gameObject.GetComponents(results);
         public T GetComponentInChildren<T>(bool includeInactive = false) => e_gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => e_gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => e_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => e_gameObject.GetComponentsInChildren(includeInactive, results);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => e_gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => e_gameObject.GetComponentInParent<T>(includeInactive);
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => e_gameObject.GetComponentInParent(type, includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => e_gameObject.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
     {
         internal bool e_enabled = true;
-        public bool enabled
-        {
-            get => e_enabled;
-            set
-            {
-                if (e_enabled == value) return;
-                e_enabled = value;
-                if (this is MonoBehaviour mb && e_gameObject is not null && e_gameObject.m_live && e_awoken)
-                {
-                    if (value && !e_enableCalled) { e_enableCalled = true; EngineLoop.Call(mb, "OnEnable"); }
-                    else if (!value && e_enableCalled) { e_enableCalled = false; EngineLoop.Call(mb, "OnDisable"); }
-                }
-            }
-        }
-        public bool isActiveAndEnabled => e_enabled && e_gameObject is not null && e_gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -480,9 +407,7 @@ namespace UnityEngine
             if (repeatRate <= 1e-5f) { Debug.LogError("Invoke repeat rate has to be larger than 0.00001F"); return; }
             s_timers.Add(new Timer { target = this, method = methodName, due = Time.timeAsDouble + time, repeat = repeatRate, seq = ++s_seq });
         }
-        public void CancelInvoke() => Cancel(t => ReferenceEquals(t.target, this));
         public void CancelInvoke(string methodName) => Cancel(t => ReferenceEquals(t.target, this) && t.method == methodName);
-        public bool IsInvoking() => s_timers.Exists(t => !t.dead && ReferenceEquals(t.target, this));
         public bool IsInvoking(string methodName) => s_timers.Exists(t => !t.dead && ReferenceEquals(t.target, this) && t.method == methodName);
         static void Cancel(Predicate<Timer> p) { foreach (var t in s_timers) if (p(t)) t.dead = true; s_timers.RemoveAll(t => t.dead); }
         internal static void CancelAll(MonoBehaviour mb) => Cancel(t => ReferenceEquals(t.target, mb));
@@ -518,7 +443,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
         public Quaternion localRotation { get => m_localRotation; set => m_localRotation = Quaternion.Normalize(value); }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => m_parent is null ? m_localPosition : m_parent.TransformPoint(m_localPosition);
@@ -529,18 +453,11 @@ namespace UnityEngine
             get => m_parent is null ? m_localRotation : m_parent.rotation * m_localRotation;
             set => m_localRotation = Quaternion.Normalize(m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value);
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent is null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { m_localPosition = localPosition; this.localRotation = localRotation; }
-        public void Translate(Vector3 translation) => position += translation;
-        public void Rotate(Vector3 eulers) => localRotation = m_localRotation * Quaternion.Euler(eulers);
-        public void LookAt(Vector3 worldPosition) { var d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d); }
-        public void LookAt(Transform target) => LookAt(target.position);
 
         static Vector3 Div(Vector3 v, Vector3 s) => new Vector3(s.x != 0 ? v.x / s.x : 0, s.y != 0 ? v.y / s.y : 0, s.z != 0 ? v.z / s.z : 0);
         public Vector3 TransformPoint(Vector3 position)
@@ -553,34 +470,18 @@ namespace UnityEngine
             var p = m_parent is null ? position : m_parent.InverseTransformPoint(position);
             return Div(Quaternion.Inverse(m_localRotation) * (p - m_localPosition), m_localScale);
         }
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            var v = m_localRotation * Vector3.Scale(m_localScale, vector);
-            return m_parent is null ? v : m_parent.TransformVector(v);
-        }
         public Vector3 InverseTransformVector(Vector3 vector)
         {
             var v = m_parent is null ? vector : m_parent.InverseTransformVector(vector);
             return Div(Quaternion.Inverse(m_localRotation) * v, m_localScale);
         }
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         // ---- hierarchy
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.m_parent is not null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
-        public int GetSiblingIndex() => m_parent is null ? 0 : m_parent.m_children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (m_parent is null) return;
-            var l = m_parent.m_children; l.Remove(this); l.Insert(Math.Clamp(index, 0, l.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public bool IsChildOf(Transform parent) { for (var t = this; t is not null; t = t.m_parent) if (t == parent) return true; return false; }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_parent)) return;
@@ -596,7 +497,6 @@ namespace UnityEngine
         }
         internal void Link(Transform p) { m_parent = p; p.m_children.Add(this); }
         internal void Unlink() { m_parent?.m_children.Remove(this); m_parent = null; }
-        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
 
         // Direct children by name; "a/b" walks a path.
         public Transform Find(string n)
@@ -622,6 +522,5 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 anchoredPosition { get; set; }
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

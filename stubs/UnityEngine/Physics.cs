@@ -6,9 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
 
     public struct RaycastHit
     {
@@ -16,8 +13,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public class Collider : Component
@@ -25,7 +20,6 @@ namespace UnityEngine
         bool e_enabled = true;
         public bool enabled { get => e_enabled; set => e_enabled = value; }
         public bool isTrigger { get; set; }
-        public PhysicsMaterial sharedMaterial { get; set; }
         public Rigidbody attachedRigidbody
         {
             get { for (var t = transform; t is not null; t = t.parent) { var rb = t.GetComponent<Rigidbody>(); if (rb is not null) return rb; } return null; }
@@ -33,13 +27,6 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public virtual Vector3 ClosestPoint(Vector3 position) => transform.position;
         internal virtual bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 normal) { t = 0; normal = Vector3.zero; return false; }
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!RayTest(ray.origin, ray.direction, out float t, out Vector3 n) || t > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = this };
-            return true;
-        }
 
         // Oriented box helpers (local center and size through the transform).
         internal Bounds BoxBounds(Vector3 c, Vector3 size)
@@ -95,13 +82,6 @@ namespace UnityEngine
             var ab = b - a; float l = ab.sqrMagnitude;
             return l < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
         }
-    }
-
-    public sealed class PhysicsMaterial : Object
-    {
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -201,7 +181,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
         Bounds Local => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
         public override Bounds bounds => BoxBounds(Local.center, Local.size);
         public override Vector3 ClosestPoint(Vector3 position) => BoxClosest(Local.center, Local.size, position);
@@ -211,49 +190,20 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 linearVelocity { get; set; }
-        public Vector3 velocity { get => linearVelocity; set => linearVelocity = value; }
-        public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public float linearDamping { get; set; }
-        public float angularDamping { get; set; } = 0.05f;
         public Vector3 centerOfMass { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public Vector3 worldCenterOfMass => transform.position + transform.rotation * centerOfMass;
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
-        // No simulation: a force changes the velocity as one physics step would.
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Impulse: linearVelocity += force / mass; break;
-                case ForceMode.VelocityChange: linearVelocity += force; break;
-                case ForceMode.Acceleration: linearVelocity += force * Time.fixedDeltaTime; break;
-                default: linearVelocity += force / mass * Time.fixedDeltaTime; break;
-            }
-        }
-        public void Sleep() { linearVelocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() => linearVelocity == Vector3.zero && angularVelocity == Vector3.zero;
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-        static readonly bool[,] s_ignore = new bool[32, 32];
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_ignore[layer1 & 31, layer2 & 31];
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { s_ignore[layer1 & 31, layer2 & 31] = ignore; s_ignore[layer2 & 31, layer1 & 31] = ignore; }
+        // No layer pair is set to ignore another.
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
 
         static IEnumerable<Collider> Live(int layerMask, QueryTriggerInteraction q)
         {
@@ -274,8 +224,6 @@ namespace UnityEngine
                     hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c });
             return hits.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -285,26 +233,6 @@ namespace UnityEngine
                 if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
             return any;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var list = new List<Collider>();
-            foreach (var c in Live(layerMask, queryTriggerInteraction))
-                if ((c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) list.Add(c);
-            return list.ToArray();
-        }
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var all = OverlapSphere(position, radius, layerMask, queryTriggerInteraction);
-            int n = Math.Min(all.Length, results.Length);
-            Array.Copy(all, results, n);
-            return n;
-        }
-        public static void SyncTransforms() { }
     }
 
     public struct LayerMask
@@ -317,10 +245,6 @@ namespace UnityEngine
             "ragdoll", "character_net", "effect", "hitbox", "character_trigger", "character_noenv", "viewblock", "pathblocker",
             "blocker", "weapon", "smoke", "", "", "", "", "",
         };
-        int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_layers, layerName);
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_layers[layer] : "";
         public static int GetMask(params string[] layerNames)

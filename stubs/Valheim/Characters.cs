@@ -56,7 +56,6 @@ public class Character : MonoBehaviour
     }
 
     public float GetMaxHealth() => m_health * m_level;
-    public float GetHealth() => m_currentHealth;
     public virtual bool IsDead() => m_dead;
     public ZDOID GetZDOID() => m_nview != null && m_nview.IsValid() ? m_nview.GetZDO().m_uid : ZDOID.None;
 
@@ -429,7 +428,6 @@ public class Skills : MonoBehaviour
     {
         public SkillType m_skill = SkillType.None;
         public Sprite m_icon;
-        public string m_description = "";
     }
 
     private class Progress { public float m_level, m_accumulator; }

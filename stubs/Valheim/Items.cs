@@ -174,21 +174,16 @@ public class HitData
 
 public class Inventory
 {
-    private readonly string m_name;
-    private readonly Sprite m_bkg;
     private readonly int m_width;
     private readonly int m_height;
     private readonly List<ItemDrop.ItemData> m_inventory = new List<ItemDrop.ItemData>();
 
     public Inventory(string name, Sprite bkg, int w, int h)
     {
-        m_name = name;
-        m_bkg = bkg;
         m_width = w;
         m_height = h;
     }
 
-    public string GetName() => m_name;
     public int GetWidth() => m_width;
     public int GetHeight() => m_height;
     public List<ItemDrop.ItemData> GetAllItems() => m_inventory;
@@ -285,23 +280,6 @@ public class Inventory
         if (item == null) return false;
         if (item.m_customData == null) item.m_customData = new Dictionary<string, string>();
         return Place(item, item.m_stack, item.m_dropPrefab, item);
-    }
-
-    public bool RemoveItem(ItemDrop.ItemData item) => m_inventory.Remove(item);
-
-    public bool RemoveItem(ItemDrop.ItemData item, int amount)
-    {
-        if (!m_inventory.Contains(item)) return false;
-        item.m_stack -= amount;
-        if (item.m_stack <= 0) m_inventory.Remove(item);
-        return true;
-    }
-
-    public int CountItems(string name)
-    {
-        int n = 0;
-        foreach (ItemDrop.ItemData item in m_inventory) if (item.m_shared.m_name == name) n += item.m_stack;
-        return n;
     }
 
     public float GetTotalWeight()

@@ -10,8 +10,6 @@ using UnityEngine;
 
 public class ZNetPeer
 {
-    public long m_uid;
-    public string m_playerName = "";
 }
 
 public class ZNet : MonoBehaviour
@@ -19,15 +17,12 @@ public class ZNet : MonoBehaviour
     public static ZNet instance;
     public class PlayerInfo
     {
-        public string m_name;
         public ZDOID m_characterID;
-        public Vector3 m_position;
     }
 
     private static long s_uid;
     private bool m_isServer = true;
     private double m_netTime;
-    private readonly List<ZNetPeer> m_peers = new List<ZNetPeer>();
     private ZRoutedRpc m_routedRpc;
 
     public static long GetUID()
@@ -57,11 +52,8 @@ public class ZNet : MonoBehaviour
     // Host-only: the world's game time, as a loaded save would restore it.
     public void SetNetTime(double time) => m_netTime = time;
 
-    public ZNetPeer GetPeer(long uid)
-    {
-        foreach (ZNetPeer p in m_peers) if (p.m_uid == uid) return p;
-        return null;
-    }
+    // A single-player host has no peers.
+    public ZNetPeer GetPeer(long uid) => null;
 
     public List<PlayerInfo> GetPlayerList()
     {
@@ -69,26 +61,18 @@ public class ZNet : MonoBehaviour
         foreach (Player p in Player.GetAllPlayers())
         {
             if (p == null) continue;
-            list.Add(new PlayerInfo { m_name = p.GetPlayerName(), m_characterID = p.GetZDOID(), m_position = p.transform.position });
+            list.Add(new PlayerInfo { m_characterID = p.GetZDOID() });
         }
         return list;
     }
 }
 
-public struct ZDOID : IEquatable<ZDOID>
+public struct ZDOID
 {
-    public static readonly ZDOID None = new ZDOID(0L, 0u);
+    public static readonly ZDOID None = new ZDOID(0L);
     public long UserID { get; }
-    public uint ID { get; }
 
-    public ZDOID(long userID, uint id) { UserID = userID; ID = id; }
-
-    public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
-    public override bool Equals(object obj) => obj is ZDOID o && Equals(o);
-    public override int GetHashCode() => HashCode.Combine(UserID, ID);
-    public static bool operator ==(ZDOID a, ZDOID b) => a.Equals(b);
-    public static bool operator !=(ZDOID a, ZDOID b) => !a.Equals(b);
-    public override string ToString() => UserID + ":" + ID;
+    public ZDOID(long userID) { UserID = userID; }
 }
 
 public static class ZDOVars
@@ -117,7 +101,6 @@ public class ZDO
     private readonly Dictionary<int, long> m_longs = new Dictionary<int, long>();
     private readonly Dictionary<int, string> m_strings = new Dictionary<int, string>();
     private readonly Dictionary<int, Vector3> m_vecs = new Dictionary<int, Vector3>();
-    private readonly Dictionary<int, Quaternion> m_quats = new Dictionary<int, Quaternion>();
 
     public ZDO(ZDOID id, Vector3 position, int prefab, long owner)
     {
@@ -130,10 +113,8 @@ public class ZDO
     public bool IsValid() => m_valid;
     internal void Invalidate() => m_valid = false;
     public bool IsOwner() => ZDOMan.instance != null && m_owner == ZDOMan.instance.GetSessionID();
-    public long GetOwner() => m_owner;
     public void SetOwner(long uid) => m_owner = uid;
     public int GetPrefab() => m_prefab;
-    public void SetPrefab(int prefab) => m_prefab = prefab;
     public Vector3 GetPosition() => m_position;
     public void SetPosition(Vector3 pos) => m_position = pos;
     public Quaternion GetRotation() => m_rotation;
@@ -145,14 +126,12 @@ public class ZDO
     public void Set(int hash, long value) => m_longs[hash] = value;
     public void Set(int hash, string value) => m_strings[hash] = value ?? "";
     public void Set(int hash, Vector3 value) => m_vecs[hash] = value;
-    public void Set(int hash, Quaternion value) => m_quats[hash] = value;
     public void Set(string name, int value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, float value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, bool value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, long value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, string value) => Set(name.GetStableHashCode(), value);
     public void Set(string name, Vector3 value) => Set(name.GetStableHashCode(), value);
-    public void Set(string name, Quaternion value) => Set(name.GetStableHashCode(), value);
 
     public int GetInt(int hash, int defaultValue = 0) => m_ints.TryGetValue(hash, out int v) ? v : defaultValue;
     public float GetFloat(int hash, float defaultValue = 0f) => m_floats.TryGetValue(hash, out float v) ? v : defaultValue;
@@ -160,7 +139,6 @@ public class ZDO
     public long GetLong(int hash, long defaultValue = 0L) => m_longs.TryGetValue(hash, out long v) ? v : defaultValue;
     public string GetString(int hash, string defaultValue = "") => m_strings.TryGetValue(hash, out string v) ? v : defaultValue;
     public Vector3 GetVec3(int hash, Vector3 defaultValue) => m_vecs.TryGetValue(hash, out Vector3 v) ? v : defaultValue;
-    public Quaternion GetQuaternion(int hash, Quaternion defaultValue) => m_quats.TryGetValue(hash, out Quaternion v) ? v : defaultValue;
     public int GetInt(string name, int defaultValue = 0) => GetInt(name.GetStableHashCode(), defaultValue);
     public float GetFloat(string name, float defaultValue = 0f) => GetFloat(name.GetStableHashCode(), defaultValue);
     public bool GetBool(string name, bool defaultValue = false) => GetBool(name.GetStableHashCode(), defaultValue);
@@ -173,8 +151,6 @@ public class ZDOMan
 {
     public static ZDOMan instance;
     private readonly long m_sessionID;
-    private uint m_nextUid = 1;
-    private readonly Dictionary<ZDOID, ZDO> m_objectsByID = new Dictionary<ZDOID, ZDO>();
 
     public ZDOMan(long sessionID) { m_sessionID = sessionID; }
 
@@ -182,15 +158,13 @@ public class ZDOMan
 
     public ZDO CreateNewZDO(Vector3 position, int prefabHash)
     {
-        var zdo = new ZDO(new ZDOID(m_sessionID, m_nextUid++), position, prefabHash, m_sessionID);
-        m_objectsByID[zdo.m_uid] = zdo;
+        var zdo = new ZDO(new ZDOID(m_sessionID), position, prefabHash, m_sessionID);
         return zdo;
     }
 
     public void DestroyZDO(ZDO zdo)
     {
         if (zdo == null || !zdo.IsOwner()) return;
-        m_objectsByID.Remove(zdo.m_uid);
         zdo.Invalidate();
     }
 }
@@ -219,10 +193,7 @@ public class ZNetView : MonoBehaviour
             m_zdo.SetRotation(transform.rotation);
             if (m_syncInitialScale) m_zdo.Set("scale", transform.localScale);
         }
-        if (m_zdo != null && ZNetScene.instance != null) ZNetScene.instance.AddInstance(m_zdo, this);
     }
-
-    private void OnDestroy() { if (m_zdo != null && ZNetScene.instance != null) ZNetScene.instance.RemoveInstance(m_zdo, this); }
 
     public bool IsValid() => m_zdo != null && m_zdo.IsValid();
     public bool IsOwner() => IsValid() && m_zdo.IsOwner();
@@ -240,7 +211,6 @@ public class ZNetScene : MonoBehaviour
     public static ZNetScene instance;
     public List<GameObject> m_prefabs = new List<GameObject>();
     public Dictionary<int, GameObject> m_namedPrefabs = new Dictionary<int, GameObject>();
-    private readonly Dictionary<ZDO, ZNetView> m_instances = new Dictionary<ZDO, ZNetView>();
 
     private void Awake()
     {
@@ -252,13 +222,6 @@ public class ZNetScene : MonoBehaviour
     }
 
     private void OnDestroy() { if (instance == this) instance = null; }
-
-    internal void AddInstance(ZDO zdo, ZNetView view) => m_instances[zdo] = view;
-
-    internal void RemoveInstance(ZDO zdo, ZNetView view)
-    {
-        if (m_instances.TryGetValue(zdo, out ZNetView v) && v == view) m_instances.Remove(zdo);
-    }
 
     public GameObject GetPrefab(int hash)
     {
@@ -281,8 +244,6 @@ public class ZNetScene : MonoBehaviour
             if (go != null && !names.Contains(go.name)) names.Add(go.name);
         return names;
     }
-
-    public ZNetView FindInstance(ZDO zdo) => zdo != null && m_instances.TryGetValue(zdo, out ZNetView v) && v != null ? v : null;
 
     public GameObject CreateObject(ZDO zdo)
     {
@@ -307,7 +268,6 @@ public class ZNetScene : MonoBehaviour
         {
             ZDO zdo = view.GetZDO();
             if (zdo.IsValid() && !zdo.IsOwner()) return;
-            RemoveInstance(zdo, view);
             ZDOMan.instance?.DestroyZDO(zdo);
             view.ResetZDO();
         }
@@ -319,13 +279,11 @@ public class ZRoutedRpc
 {
     public static ZRoutedRpc instance;
     public const long Everybody = 0L;
-    private readonly bool m_server;
     private readonly Dictionary<int, Action<long, object[]>> m_functions = new Dictionary<int, Action<long, object[]>>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ZRoutedRpc(bool server)
     {
-        m_server = server;
         instance = this;
     }
 
@@ -377,21 +335,8 @@ public class ZPackage
     }
 
     public void Write(int data) => W().Write(data);
-    public void Write(float data) => W().Write(data);
-    public void Write(long data) => W().Write(data);
-    public void Write(bool data) => W().Write(data);
-    public void Write(string data) => W().Write(data ?? "");
     public void Write(Vector3 v) { BinaryWriter w = W(); w.Write(v.x); w.Write(v.y); w.Write(v.z); }
-    public void Write(Quaternion q) { BinaryWriter w = W(); w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); }
-    public void Write(ZPackage pkg) { byte[] a = pkg.GetArray(); BinaryWriter w = W(); w.Write(a.Length); w.Write(a); }
 
     public int ReadInt() => R(r => r.ReadInt32());
-    public float ReadSingle() => R(r => r.ReadSingle());
-    public float ReadFloat() => ReadSingle();
-    public long ReadLong() => R(r => r.ReadInt64());
-    public bool ReadBool() => R(r => r.ReadBoolean());
-    public string ReadString() => R(r => r.ReadString());
     public Vector3 ReadVector3() => R(r => new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle()));
-    public Quaternion ReadQuaternion() => R(r => new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle()));
-    public ZPackage ReadPackage() => R(r => new ZPackage(r.ReadBytes(r.ReadInt32())));
 }

@@ -17,7 +17,6 @@ public interface Hoverable
 public interface Interactable
 {
     bool Interact(Humanoid user, bool hold, bool alt);
-    bool UseItem(Humanoid user, ItemDrop.ItemData item);
 }
 
 public static class StringExtensionMethods
@@ -56,20 +55,13 @@ public class Game
 }
 
 [Serializable]
-public struct Vector2i : IEquatable<Vector2i>
+public struct Vector2i
 {
     public int x;
     public int y;
 
     public Vector2i(int x, int y) { this.x = x; this.y = y; }
     public Vector2i(Vector2 v) { x = Mathf.FloorToInt(v.x); y = Mathf.FloorToInt(v.y); }
-
-    public bool Equals(Vector2i o) => x == o.x && y == o.y;
-    public override bool Equals(object obj) => obj is Vector2i o && Equals(o);
-    public override int GetHashCode() => HashCode.Combine(x, y);
-    public static bool operator ==(Vector2i a, Vector2i b) => a.Equals(b);
-    public static bool operator !=(Vector2i a, Vector2i b) => !a.Equals(b);
-    public override string ToString() => "(" + x + ", " + y + ")";
 }
 
 public class Localization
@@ -152,7 +144,6 @@ public class ZInput
 
     public static bool GetButton(string name) => s_buttons.TryGetValue(name, out var b) && b.down;
     public static bool GetButtonDown(string name) => s_buttons.TryGetValue(name, out var b) && b.down && b.frame == Time.frameCount;
-    public static bool GetButtonUp(string name) => s_buttons.TryGetValue(name, out var b) && !b.down && b.frame == Time.frameCount;
 }
 
 public class MessageHud : MonoBehaviour
@@ -229,13 +220,6 @@ public class EffectList
     }
 
     public EffectData[] m_effectPrefabs = new EffectData[0];
-
-    public bool HasEffects()
-    {
-        if (m_effectPrefabs == null) return false;
-        foreach (EffectData e in m_effectPrefabs) if (e != null && e.m_enabled && e.m_prefab != null) return true;
-        return false;
-    }
 
     public GameObject[] Create(Vector3 basePos, Quaternion baseRot, Transform baseParent = null, float scale = 1f, int variant = -1, ZDOID creator = default)
     {
@@ -349,8 +333,6 @@ public class Pickable : MonoBehaviour, Hoverable, Interactable
         return true;
     }
 
-    public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
-
     private int GetScaledAmount()
     {
         if (m_dontScale) return m_amount;
@@ -456,8 +438,6 @@ public class PickableItem : MonoBehaviour, Hoverable, Interactable
         RPC_Pick(ZNet.GetUID());
         return true;
     }
-
-    public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 
     private int GetStackSize()
     {

@@ -37,6 +37,27 @@ namespace CorpseHarvest.Tests
         }
 
         [Fact]
+        public void DeathInfoProxiesAndSettlingFollowTheCreature()
+        {
+            _w.Run("kill Boar 2", "wait 1");
+            CorpseInteraction boar = _w.Corpse("Boar");
+            Assert.Equal(10f, boar.BaseHealth);
+            Assert.Equal("TrophyBoar".GetStableHashCode(), boar.TrophyHash);
+            Assert.Equal(0.2f, boar.TrophyBaseChance, 3);
+            Assert.Equal(new[] { "vfx_blood_hit".GetStableHashCode() }, boar.HitEffectHashes());
+            Assert.Equal(2, boar.GetComponentsInChildren<CorpseInteractionProxy>().Length);
+            Assert.All(boar.Ragdoll.m_bodies, b => Assert.True(b.isKinematic));
+
+            // The troll's chest collider cannot be copied, so a body-centre sphere covers the corpse too.
+            _w.Run("set Harvesting / Creature Health Overrides = Troll:900, Boar:x", "kill Troll");
+            CorpseInteraction troll = _w.Corpse("Troll");
+            Assert.Equal(900f, troll.BaseHealth);
+            Assert.Equal(40f, troll.RequiredKnifeDamage);
+            Assert.Equal(4, troll.GetComponentsInChildren<CorpseInteractionProxy>().Length);
+            Assert.Single(troll.GetComponentsInChildren<SphereCollider>(), c => c.name == "CorpseHarvestInteract_Fallback");
+        }
+
+        [Fact]
         public void HoverWarnsOfAWeakKnifeOrBareHandsByTier()
         {
             Assert.Contains("text: Bare hands (damage 0/24): 25% yield", _w.Run("kill Troll", "aim Troll", "look"));

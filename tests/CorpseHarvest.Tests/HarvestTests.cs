@@ -1,6 +1,7 @@
 // Jobs 4 and 5: a harvest session runs, completes, cancels and resumes.
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -84,6 +85,22 @@ namespace CorpseHarvest.Tests
         }
 
         [Fact]
+        public void WeakKnifeAndStaleCorpseScaleTheYieldButNotTheTrophy()
+        {
+            // Past its lifetime a corpse is at Freshness Min Yield (0.5); the flint knife gives 16/24.
+            _w.Run("give KnifeFlint", "tag KnifeFlint", "set Interaction / Corpse Lifetime = 3", "kill Troll");
+            Dictionary<string, int> stash = _w.Stash(_w.Corpse("Troll"));
+
+            string output = _w.Run("aim Troll", "use", "wait 10");
+
+            Assert.Contains("[message] Harvest complete (weak knife: 67% yield)", output);
+            Dictionary<string, int> ground = _w.GroundItems();
+            Assert.Equal(stash["TrophyFrostTroll"], ground["TrophyFrostTroll"]);
+            float expected = stash["TrollHide"] * (16f / 24f) * 0.5f;
+            Assert.InRange(ground["TrollHide"], (int)expected, (int)expected + 1);
+        }
+
+        [Fact]
         public void KnifeBreaksAndLootThatDoesNotFitStaysOnTheGround()
         {
             _w.Run("give KnifeFlint", "tag KnifeFlint", "give Flint 1550", "set Auto Loot / Auto Loot Skill Level = 0",
@@ -114,8 +131,11 @@ namespace CorpseHarvest.Tests
             corpse.SaveWorkProgressIfHigher(0.1f);
             Assert.Equal(saved, corpse.GetSavedWorkProgress());
 
-            string resumed = _w.Run("wait 0.5", "use", "look");
-            Assert.Contains("Harvesting bare-handed 3", resumed);
+            // Resumed from the saved fraction; a move within the grace time does not cancel it.
+            string resumed = _w.Run("wait 0.5", "use", "do move", "look");
+            Assert.True(CorpseWorkSession.Active);
+            int shown = int.Parse(Regex.Match(resumed, @"Harvesting bare-handed (\d+)%").Groups[1].Value);
+            Assert.InRange(shown, saved * 100f, saved * 100f + 8f);
             Assert.Contains("[message] Harvest complete", _w.Run("wait 4.5"));
         }
 

@@ -1,6 +1,7 @@
 // Jobs 7 and 8: the harvest knife is tagged, and harvested corpses leave bone piles.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace CorpseHarvest.Tests
@@ -28,6 +29,8 @@ namespace CorpseHarvest.Tests
             string inventory = _w.Run("inventory");
             Assert.Contains("grid badges: (0,0)", inventory);
             Assert.Contains("hotbar badges: 1", inventory);
+            Image badge = Object.FindFirstObjectByType<HotkeyBar>().transform.GetChild(0).Find("CorpseHarvest_KnifeBadge").GetComponent<Image>();
+            Assert.Equal("KnivesIcon", badge.sprite.name);
             Assert.EndsWith("Harvest knife", _w.Run("tooltip KnifeFlint").TrimEnd());
             Assert.Same(Item("KnifeFlint"), KnifeUtil.SelectHarvestKnife(_w.Player, out _, out _));
 

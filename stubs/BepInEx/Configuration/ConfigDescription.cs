@@ -18,10 +18,7 @@ namespace BepInEx.Configuration
         public bool Equals(ConfigDefinition other) =>
             other is not null && Section == other.Section && Key == other.Key;
 
-        public override bool Equals(object obj) => Equals(obj as ConfigDefinition);
         public override int GetHashCode() => HashCode.Combine(Section, Key);
-        public static bool operator ==(ConfigDefinition a, ConfigDefinition b) => a is null ? b is null : a.Equals(b);
-        public static bool operator !=(ConfigDefinition a, ConfigDefinition b) => !(a == b);
         public override string ToString() => Section + "." + Key;
     }
 
@@ -47,7 +44,6 @@ namespace BepInEx.Configuration
 
         /// <summary>Returns the nearest acceptable value.</summary>
         public abstract object Clamp(object value);
-        public abstract bool IsValid(object value);
         /// <summary>The comment line written above the setting in the .cfg file.</summary>
         public abstract string ToDescriptionString();
     }
@@ -71,9 +67,6 @@ namespace BepInEx.Configuration
             if (MaxValue.CompareTo(value) < 0) return MaxValue;
             return value;
         }
-
-        public override bool IsValid(object value) =>
-            MinValue.CompareTo(value) <= 0 && MaxValue.CompareTo(value) >= 0;
 
         public override string ToDescriptionString() =>
             $"# Acceptable value range: From {ConfigValueText.ToText(MinValue, typeof(T))} to {ConfigValueText.ToText(MaxValue, typeof(T))}";

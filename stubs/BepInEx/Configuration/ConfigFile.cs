@@ -31,21 +31,7 @@ namespace BepInEx.Configuration
             else if (saveOnInit) Save();
         }
 
-        public ICollection<ConfigDefinition> Keys => _order.Select(e => e.Definition).ToList();
-
         public ConfigEntryBase this[string section, string key] => _entries[new ConfigDefinition(section, key)];
-
-        public bool TryGetEntry<T>(ConfigDefinition configDefinition, out ConfigEntry<T> entry)
-        {
-            lock (_ioLock)
-            {
-                entry = _entries.TryGetValue(configDefinition, out var e) ? e as ConfigEntry<T> : null;
-                return entry != null;
-            }
-        }
-
-        public bool TryGetEntry<T>(string section, string key, out ConfigEntry<T> entry) =>
-            TryGetEntry(new ConfigDefinition(section, key), out entry);
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null) =>
             Bind(new ConfigDefinition(section, key), defaultValue, configDescription);
