@@ -147,14 +147,14 @@ namespace Example
 
         private void Knife(string name, string token, float slash, float pierce, float durability, EffectList hit)
         {
-            var shared = Item(name, token, ItemDrop.ItemData.ItemType.OneHandedWeapon, 0.3f, 1).m_itemData;
-            shared.m_durability = durability;
-            shared.m_shared.m_skillType = Skills.SkillType.Knives;
-            shared.m_shared.m_useDurability = true;
-            shared.m_shared.m_maxDurability = durability;
-            shared.m_shared.m_damages.m_slash = slash;
-            shared.m_shared.m_damages.m_pierce = pierce;
-            shared.m_shared.m_hitEffect = hit;
+            var data = Item(name, token, ItemDrop.ItemData.ItemType.OneHandedWeapon, 0.3f, 1).m_itemData;
+            data.m_durability = durability;
+            data.m_shared.m_skillType = Skills.SkillType.Knives;
+            data.m_shared.m_useDurability = true;
+            data.m_shared.m_maxDurability = durability;
+            data.m_shared.m_damages.m_slash = slash;
+            data.m_shared.m_damages.m_pierce = pierce;
+            data.m_shared.m_hitEffect = hit;
         }
 
         private void BuildPrefabs()
