@@ -303,9 +303,10 @@ namespace CorpseHarvest
             bool trophyAdded = ApplyTrophyRoll(corpse, usedKnife, knivesFactor);
 
             // Auto-loot needs a knife and a Knives level of at least the configured value; the
-            // skill factor times 100 is used as the level.
+            // skill factor times 100, rounded to undo float error (0.53 * 100 is 52.999996), is
+            // used as the level.
             bool autoLoot = usedKnife && ModConfig.AutoLootEnabled.Value &&
-                player.GetSkillFactor(Skills.SkillType.Knives) * 100f >= ModConfig.AutoLootSkillLevel.Value;
+                Mathf.RoundToInt(player.GetSkillFactor(Skills.SkillType.Knives) * 100f) >= ModConfig.AutoLootSkillLevel.Value;
             // Snapshots every ItemDrop in the scene before loot spawns, so only drops created
             // afterwards are picked up.
             HashSet<ItemDrop> existingDrops = autoLoot

@@ -47,8 +47,12 @@ namespace CorpseHarvest.Tests
         [Fact]
         public void KnifeHarvestShowsTheKnifeAutoLootsRaisesTheSkillAndWearsTheKnife()
         {
-            _w.Run("give KnifeFlint", "tag KnifeFlint", "set Auto Loot / Auto Loot Skill Level = 0",
-                "set Harvesting / Knives XP Per Harvest = 5", "kill Boar", "aim Boar");
+            // Knives 53 equals the setting: 0.53 * 100 falls just short of 53 in float.
+            _w.Player.GetSkills().SetSkillLevel(Skills.SkillType.Knives, 53f);
+            _w.Run("give KnifeFlint", "tag KnifeFlint", "set Auto Loot / Auto Loot Skill Level = 53",
+                "set Harvesting / Knives XP Per Harvest = 100", "set Jackpot / Jackpot Max Chance = 0",
+                "set Trophy / Trophy Chance Max Multiplier = 1", "set Harvesting / Durability Save Max Chance = 0",
+                "kill Boar", "aim Boar");
             Dictionary<string, int> stash = _w.Stash(_w.Corpse("Boar"));
 
             Assert.Contains("Harvesting with a knife (Flint knife)", _w.Run("use", "look"));
@@ -61,7 +65,7 @@ namespace CorpseHarvest.Tests
             stash["KnifeFlint"] = 1;
             Assert.Equal(stash, _w.Inventory());
             Assert.Empty(_w.GroundItems());
-            Assert.True(_w.Player.GetSkills().GetSkillLevel(Skills.SkillType.Knives) > 0f);
+            Assert.Equal(54f, _w.Player.GetSkills().GetSkillLevel(Skills.SkillType.Knives));
             Assert.Equal(99f, Knife(_w.Player).m_durability);
         }
 
