@@ -126,7 +126,7 @@ namespace Example
             }
             Localization.instance.SetLanguage(language);
             Frame();
-            Console.WriteLine("language: " + language);
+            Console.WriteLine("language: " + Localization.instance.GetSelectedLanguage());
         }
 
         private void Kill(string name, int level)
@@ -144,7 +144,7 @@ namespace Example
             var hit = new HitData();
             hit.m_damage.m_slash = character.GetMaxHealth() * 10f;
             character.Damage(hit);
-            Console.WriteLine($"{Localization.instance.Localize(character.m_name)} (level {level}) died at {Format(pos)}");
+            Console.WriteLine($"{Localization.instance.Localize(character.m_name)} (level {character.GetLevel()}) died at {Format(pos)}");
             Frame();
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the frame loop (EngineLoop, host-only), Time, Input and KeyCode,
-// Debug and Application logging, Resources, Screen, and the SerializeField attribute.
+// Debug logging, Resources and Screen.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -58,7 +58,6 @@ namespace UnityEngine
         {
             var trace = string.Join("\n", Array.FindAll((e.StackTrace ?? "").Split('\n'), l => !l.Contains(" System.Reflection.") && !l.Contains(" System.RuntimeMethodHandle.")));
             Console.Error.WriteLine($"{e.GetType().Name}: {e.Message}\n  in {mb.GetType().FullName}.{m.Name}\n{trace}");
-            Application.Raise($"{e.GetType().Name}: {e.Message}", e.StackTrace ?? "", LogType.Exception, false);
         }
     }
 
@@ -66,14 +65,13 @@ namespace UnityEngine
     {
         static double s_time, s_real;
         public static float deltaTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static double timeAsDouble => s_time;
         public static double realtimeSinceStartupAsDouble => s_real;
         public static int frameCount { get; internal set; }
 
         internal static void Advance(float dt)
         {
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             s_time += deltaTime;
             s_real += dt;
         }
@@ -117,25 +115,9 @@ namespace UnityEngine
         JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9,
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-
-    public static class Application
-    {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-
-        // Subscribers (a log listener) get the message; without one it goes to standard error.
-        internal static void Raise(string message, string stackTrace, LogType type, bool printIfUnheard)
-        {
-            var h = logMessageReceived;
-            if (h != null) h(message, stackTrace, type);
-            else if (printIfUnheard) Console.Error.WriteLine(type == LogType.Log ? message : type + ": " + message);
-        }
-    }
-
     public static class Debug
     {
-        public static void LogError(object message) => Application.Raise(message?.ToString() ?? "Null", "", LogType.Error, true);
+        public static void LogError(object message) => Console.Error.WriteLine("Error: " + (message?.ToString() ?? "Null"));
     }
 
     public static class Resources
@@ -149,6 +131,4 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
     }
-
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 }

@@ -186,7 +186,6 @@ namespace UnityEngine
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
         public static int Range(int minInclusive, int maxExclusive) => minInclusive < maxExclusive ? s_rng.Next(minInclusive, maxExclusive) : minInclusive;
         public static Vector2 insideUnitCircle { get { while (true) { var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); if (v.sqrMagnitude <= 1f) return v; } } }
-        public static Quaternion rotation => Quaternion.Normalize(new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)));
     }
 
     public struct Bounds
@@ -227,24 +226,13 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
-        // "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" or a colour name.
+        // "#RGB", "#RGBA", "#RRGGBB" or "#RRGGBBAA" (colour names are not kept).
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0, 0, 0, 1);
             if (string.IsNullOrEmpty(htmlString)) return false;
             string s = htmlString.Trim();
-            if (s[0] != '#')
-            {
-                string hex = s.ToLowerInvariant() switch
-                {
-                    "red" => "FF0000", "green" => "008000", "blue" => "0000FF", "white" => "FFFFFF", "black" => "000000",
-                    "yellow" => "FFFF00", "cyan" => "00FFFF", "aqua" => "00FFFF", "magenta" => "FF00FF", "fuchsia" => "FF00FF",
-                    "grey" => "808080", "gray" => "808080", "orange" => "FFA500", "lime" => "00FF00", "purple" => "800080",
-                    _ => null,
-                };
-                if (hex == null) return false;
-                s = "#" + hex;
-            }
+            if (s[0] != '#') return false;
             s = s.Substring(1);
             if (s.Length == 3 || s.Length == 4)
             {

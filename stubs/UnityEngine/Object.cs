@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
+    public enum FindObjectsSortMode { None = 0 }
 
     public class Object
     {
@@ -92,15 +92,14 @@ namespace UnityEngine
             GameObject g => includeInactive || g.activeInHierarchy,
             _ => true,
         };
-        static T[] Find<T>(Type type, bool includeInactive, bool firstOnly, FindObjectsSortMode sort = FindObjectsSortMode.None) where T : class
+        static T[] Find<T>(Type type, bool includeInactive, bool firstOnly) where T : class
         {
             var list = new List<T>();
             foreach (var o in s_all.ToArray())
                 if (type.IsInstanceOfType(o) && LiveInScene(o, includeInactive)) { list.Add((T)(object)o); if (firstOnly) break; }
-            if (sort == FindObjectsSortMode.InstanceID) list.Sort((a, b) => ((Object)(object)a).e_id.CompareTo(((Object)(object)b).e_id));
             return list.ToArray();
         }
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Find<T>(typeof(T), false, false, sortMode);
+        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Find<T>(typeof(T), false, false);
         public static T FindFirstObjectByType<T>() where T : Object { var a = Find<T>(typeof(T), false, true); return a.Length > 0 ? a[0] : null; }
         internal static Object[] FindAll(Type type) => Find<Object>(type, true, false);
 
@@ -165,8 +164,7 @@ namespace UnityEngine
             return dst;
         }
 
-        // Unity's serialization rules: public or [SerializeField] fields, not [NonSerialized], static,
-        // const or readonly. The engine's own components keep their state in plain fields: all copied.
+        // Unity's serialization rules: public fields, not [NonSerialized], static, const or readonly. The engine's own components keep their state in plain fields: all copied.
 #pragma warning disable SYSLIB0050 // NotSerialized / Serializable are the markers the engine's serializer reads
         static readonly object NotCopied = new object();
         internal static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
@@ -177,7 +175,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsLiteral || f.IsInitOnly) continue;
-                    if (!engine && (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
+                    if (!engine && (f.IsNotSerialized || !f.IsPublic)) continue;
                     object v = CopyValue(f.GetValue(src), map, depth);
                     if (!ReferenceEquals(v, NotCopied)) f.SetValue(dst, v);
                 }
@@ -232,7 +230,7 @@ namespace UnityEngine
         internal readonly List<Component> m_components = new List<Component>();
         internal Transform m_transform;
         internal bool m_activeSelf = true;
-        internal bool m_live; // last known activeInHierarchy, for Awake/OnEnable/OnDisable
+        internal bool m_live; // last known activeInHierarchy, for Awake
 
         public GameObject(string name) : this(name, false, true) { }
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true)
@@ -260,14 +258,14 @@ namespace UnityEngine
             RefreshActive();
         }
 
-        // Runs Awake/OnEnable (or OnDisable) where activeInHierarchy changed, parent before children.
+        // Runs Awake where activeInHierarchy became true, parent before children.
         internal void RefreshActive()
         {
             if (e_destroyed) return;
             bool now = activeInHierarchy;
             if (now == m_live) return;
             m_live = now;
-            foreach (var c in m_components.ToArray()) { if (now) c.Activate(); else c.Deactivate(); }
+            if (now) foreach (var c in m_components.ToArray()) c.Activate();
             foreach (var child in m_transform.m_children.ToArray()) child.e_gameObject.RefreshActive();
         }
 
@@ -347,13 +345,12 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject e_gameObject;
-        internal bool e_awoken, e_enableCalled;
+        internal bool e_awoken;
 
         public GameObject gameObject => e_gameObject;
         public Transform transform => e_gameObject?.m_transform;
 
         internal virtual void Activate() => e_awoken = true;
-        internal virtual void Deactivate() { }
         internal virtual void DestroyComponent()
         {
             e_gameObject?.m_components.Remove(this);
@@ -378,15 +375,9 @@ namespace UnityEngine
         internal override void Activate()
         {
             if (!e_awoken) { e_awoken = true; EngineLoop.Call(this, "Awake"); }
-            if (e_enabled && !e_enableCalled && !e_destroyed && e_gameObject.m_live) { e_enableCalled = true; EngineLoop.Call(this, "OnEnable"); }
-        }
-        internal override void Deactivate()
-        {
-            if (e_enableCalled) { e_enableCalled = false; EngineLoop.Call(this, "OnDisable"); }
         }
         internal void RunDestroyCallbacks()
         {
-            Deactivate();
             if (e_awoken) EngineLoop.Call(this, "OnDestroy");
         }
         internal override void DestroyComponent()
@@ -454,8 +445,8 @@ namespace UnityEngine
             set => m_localRotation = Quaternion.Normalize(m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value);
         }
         public Vector3 lossyScale => m_parent is null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        public Vector3 forward => rotation * Vector3.forward;
+        public Vector3 up => rotation * Vector3.up;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 

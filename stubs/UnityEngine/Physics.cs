@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
@@ -177,61 +175,48 @@ namespace UnityEngine
         }
     }
 
-    // Mesh shapes are not kept: the collider stands as the box of its mesh's bounds.
+    // Mesh shapes are not kept: the collider stands as a unit box.
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
-        Bounds Local => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-        public override Bounds bounds => BoxBounds(Local.center, Local.size);
-        public override Vector3 ClosestPoint(Vector3 position) => BoxClosest(Local.center, Local.size, position);
-        internal override bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 n) => BoxRay(Local.center, Local.size, o, d, out t, out n);
+        public override Bounds bounds => BoxBounds(Vector3.zero, Vector3.one);
+        public override Vector3 ClosestPoint(Vector3 position) => BoxClosest(Vector3.zero, Vector3.one, position);
+        internal override bool RayTest(Vector3 o, Vector3 d, out float t, out Vector3 n) => BoxRay(Vector3.zero, Vector3.one, o, d, out t, out n);
     }
 
     public class Rigidbody : Component
     {
         public Vector3 linearVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public Vector3 centerOfMass { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Vector3 worldCenterOfMass => transform.position + transform.rotation * centerOfMass;
+        public Vector3 worldCenterOfMass => transform.position;
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public static bool queriesHitTriggers { get; set; } = true;
 
         // No layer pair is set to ignore another.
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
 
-        static IEnumerable<Collider> Live(int layerMask, QueryTriggerInteraction q)
+        // Triggers are hit too (the engine's default).
+        static IEnumerable<Collider> Live(int layerMask)
         {
-            bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
             foreach (var o in Object.s_all.ToArray())
-                if (o is Collider c && !c.e_destroyed && c.enabled && (triggers || !c.isTrigger) && c.e_gameObject.activeInHierarchy
+                if (o is Collider c && !c.e_destroyed && c.enabled && c.e_gameObject.activeInHierarchy
                     && (layerMask & (1 << c.e_gameObject.layer)) != 0)
                     yield return c;
         }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             var hits = new List<RaycastHit>();
             var d = direction.normalized;
             if (d == Vector3.zero) return hits.ToArray();
-            foreach (var c in Live(layerMask, queryTriggerInteraction))
+            foreach (var c in Live(layerMask))
                 if (c.RayTest(origin, d, out float t, out Vector3 n) && t <= maxDistance)
                     hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c });
             return hits.ToArray();
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            hitInfo = default;
-            bool any = false;
-            foreach (var h in RaycastAll(origin, direction, maxDistance, layerMask, queryTriggerInteraction))
-                if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
-            return any;
         }
     }
 

@@ -42,10 +42,6 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
     public sealed class MeshFilter : Component { }
-    public sealed class Mesh : Object
-    {
-        public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
-    }
     public sealed class LODGroup : Component { }
 
     public sealed class Shader : Object

@@ -12,7 +12,6 @@ public class Character : MonoBehaviour
     public string m_name = "";
     public bool m_boss;
     public float m_health = 10f;
-    public Transform m_eye;
     public EffectList m_hitEffects = new EffectList();
     public EffectList m_deathEffects = new EffectList();
 
@@ -59,7 +58,7 @@ public class Character : MonoBehaviour
     public virtual bool IsDead() => m_dead;
     public ZDOID GetZDOID() => m_nview != null && m_nview.IsValid() ? m_nview.GetZDO().m_uid : ZDOID.None;
 
-    public Vector3 GetEyePoint() => m_eye != null ? m_eye.position : transform.position + Vector3.up * 1.6f;
+    public Vector3 GetEyePoint() => transform.position + Vector3.up * 1.6f;
     public Vector3 GetLookDir() => m_lookDir;
 
     public void SetLookDir(Vector3 dir)
@@ -166,10 +165,7 @@ public class Player : Humanoid
     public string m_playerName = "Player";
     public float m_maxInteractDistance = 5f;
     public float m_walkSpeed = 4f;
-    public float m_runSpeed = 7f;
     public float m_maxCarryWeight = 300f;
-    public float m_maxStamina = 100f;
-    public float m_stamina = 100f;
     public GameObject m_hovering;
 
     private bool m_crouchToggled;
@@ -205,7 +201,6 @@ public class Player : Humanoid
     public bool InBed() => false;
     public bool InPlaceMode() => false;
 
-    public override bool HaveStamina(float amount = 0f) => m_stamina > amount;
     public override bool IsBlocking() => m_blocking;
     public override bool InAttack() => m_attackTimer > 0f;
     public override bool InDodge() => m_dodgeTimer > 0f;
@@ -244,11 +239,9 @@ public class Player : Humanoid
         m_dodgeTimer = Mathf.Max(0f, m_dodgeTimer - dt);
         if (IsDead()) return;
 
-        transform.position += m_moveDir * ((m_run ? m_runSpeed : m_walkSpeed) * dt);
-        bool running = m_run && m_moveDir.sqrMagnitude > 0f;
-        m_stamina = running ? Mathf.Max(0f, m_stamina - 10f * dt) : Mathf.Min(m_maxStamina, m_stamina + 5f * dt);
+        transform.position += m_moveDir * (m_walkSpeed * dt);
 
-        if (m_run || IsBlocking() || !HaveStamina(0f) || IsSwimming() || InBed() || IsFlying() || InPlaceMode())
+        if (m_run || IsBlocking() || IsSwimming() || InBed() || IsFlying() || InPlaceMode())
             m_crouchToggled = false;
 
         if (this != m_localPlayer) return;
@@ -303,7 +296,6 @@ public class CharacterDrop : MonoBehaviour
         public int m_amountMin = 1;
         public int m_amountMax = 1;
         public float m_chance = 1f;
-        public bool m_onePerPlayer;
         public bool m_levelMultiplier = true;
     }
 
@@ -323,7 +315,6 @@ public class CharacterDrop : MonoBehaviour
             if (UnityEngine.Random.value > chance) continue;
             int amount = UnityEngine.Random.Range(d.m_amountMin, d.m_amountMax + 1);
             if (d.m_levelMultiplier) amount *= level;
-            if (d.m_onePerPlayer) amount = Mathf.Max(1, Player.GetAllPlayers().Count);
             if (amount > 0) list.Add(new KeyValuePair<GameObject, int>(d.m_prefab, amount));
         }
         return list;
@@ -480,11 +471,8 @@ public class Skills : MonoBehaviour
 public class VisEquipment : MonoBehaviour
 {
     public int m_rightItemHash;
-    public int m_rightItemQuality;
-    public int m_leftItemHash;
-    public int m_leftItemVariant;
-    public int m_leftItemQuality;
 
-    public void SetRightItemVisual(int hash, int quality) => (m_rightItemHash, m_rightItemQuality) = (hash, quality);
-    public void SetLeftItem(int hash, int variant, int quality) => (m_leftItemHash, m_leftItemVariant, m_leftItemQuality) = (hash, variant, quality);
+    public void SetRightItemVisual(int hash, int quality) => m_rightItemHash = hash;
+    // Nothing is drawn, and the left hand shows in no output.
+    public void SetLeftItem(int hash, int variant, int quality) { }
 }

@@ -24,10 +24,8 @@ public class ItemDrop : MonoBehaviour
             public float m_weight = 1f;
             public bool m_useDurability;
             public float m_maxDurability = 100f;
-            public float m_durabilityPerLevel = 50f;
             public Skills.SkillType m_skillType = Skills.SkillType.None;
             public HitData.DamageTypes m_damages;
-            public HitData.DamageTypes m_damagesPerLevel;
             public EffectList m_hitEffect = new EffectList();
         }
 
@@ -49,14 +47,9 @@ public class ItemDrop : MonoBehaviour
 
         public float GetWeight() => m_shared.m_weight * m_stack;
         public float GetNonStackedWeight() => m_shared.m_weight;
-        public float GetMaxDurability() => m_shared.m_maxDurability + Mathf.Max(0, m_quality - 1) * m_shared.m_durabilityPerLevel;
-
-        public HitData.DamageTypes GetDamage()
-        {
-            HitData.DamageTypes d = m_shared.m_damages.Clone();
-            d.Add(m_shared.m_damagesPerLevel, Mathf.Max(0, m_quality - 1));
-            return d;
-        }
+        // Every item stands at quality 1: no per-level scaling.
+        public float GetMaxDurability() => m_shared.m_maxDurability;
+        public HitData.DamageTypes GetDamage() => m_shared.m_damages;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetTooltip(int stackOverride = -1)
@@ -68,7 +61,6 @@ public class ItemDrop : MonoBehaviour
             if (stack > 1) sb.Append(" x").Append(stack);
             if (!string.IsNullOrEmpty(m_shared.m_description)) sb.Append('\n').Append(loc.Localize(m_shared.m_description));
             sb.Append('\n');
-            if (m_shared.m_maxStackSize == 1 && m_quality > 1) sb.Append(loc.Localize("\n$item_quality: ")).Append(m_quality);
             float weight = m_shared.m_weight * Mathf.Max(1, stack);
             sb.Append(loc.Localize("\n$item_weight: ")).Append(weight.ToString("0.0", CultureInfo.InvariantCulture));
             if (m_shared.m_useDurability)
@@ -114,37 +106,11 @@ public class HitData
     [Serializable]
     public struct DamageTypes
     {
-        public float m_damage;
         public float m_blunt;
         public float m_slash;
         public float m_pierce;
-        public float m_chop;
-        public float m_pickaxe;
-        public float m_fire;
-        public float m_frost;
-        public float m_lightning;
-        public float m_poison;
-        public float m_spirit;
 
-        public DamageTypes Clone() => this;
-
-        public void Add(DamageTypes o, int multiplier = 1)
-        {
-            m_damage += o.m_damage * multiplier;
-            m_blunt += o.m_blunt * multiplier;
-            m_slash += o.m_slash * multiplier;
-            m_pierce += o.m_pierce * multiplier;
-            m_chop += o.m_chop * multiplier;
-            m_pickaxe += o.m_pickaxe * multiplier;
-            m_fire += o.m_fire * multiplier;
-            m_frost += o.m_frost * multiplier;
-            m_lightning += o.m_lightning * multiplier;
-            m_poison += o.m_poison * multiplier;
-            m_spirit += o.m_spirit * multiplier;
-        }
-
-        public float GetTotalDamage() =>
-            m_damage + m_blunt + m_slash + m_pierce + m_chop + m_pickaxe + m_fire + m_frost + m_lightning + m_poison + m_spirit;
+        public float GetTotalDamage() => m_blunt + m_slash + m_pierce;
 
         internal void AppendTooltip(StringBuilder sb, Localization loc)
         {
@@ -152,17 +118,9 @@ public class HitData
             {
                 if (v > 0f) sb.Append(loc.Localize("\n" + token + ": ")).Append(Mathf.RoundToInt(v));
             }
-            Line("$inventory_damage", m_damage);
             Line("$inventory_blunt", m_blunt);
             Line("$inventory_slash", m_slash);
             Line("$inventory_pierce", m_pierce);
-            Line("$inventory_chop", m_chop);
-            Line("$inventory_pickaxe", m_pickaxe);
-            Line("$inventory_fire", m_fire);
-            Line("$inventory_frost", m_frost);
-            Line("$inventory_lightning", m_lightning);
-            Line("$inventory_poison", m_poison);
-            Line("$inventory_spirit", m_spirit);
         }
     }
 

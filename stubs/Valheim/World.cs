@@ -77,9 +77,7 @@ public class Localization
         // Words the stand-in's own texts use; hosts may replace them or add other languages.
         Dictionary<string, string> en = Table("English");
         const string words = "KEY_Use=E|inventory_pickup=Pick up|msg_added=Added|msg_skillup=Skill improved|item_weight=Weight|"
-            + "item_durability=Durability|item_quality=Quality|inventory_damage=Damage|inventory_blunt=Blunt|inventory_slash=Slash|"
-            + "inventory_pierce=Pierce|inventory_chop=Chop|inventory_pickaxe=Pickaxe|inventory_fire=Fire|inventory_frost=Frost|"
-            + "inventory_lightning=Lightning|inventory_poison=Poison|inventory_spirit=Spirit";
+            + "item_durability=Durability|inventory_blunt=Blunt|inventory_slash=Slash|inventory_pierce=Pierce";
         foreach (string pair in words.Split('|'))
             en[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
     }
@@ -194,13 +192,11 @@ public class ZoneSystem : MonoBehaviour
     public bool GetGroundHeight(Vector3 p, out float height)
     {
         var from = new Vector3(p.x, p.y + 1000f, p.z);
-        if (Physics.Raycast(from, Vector3.down, out RaycastHit hit, 5000f, LayerMask.GetMask("terrain")))
-        {
-            height = hit.point.y;
-            return true;
-        }
         height = p.y;
-        return false;
+        bool any = false;
+        foreach (RaycastHit hit in Physics.RaycastAll(from, Vector3.down, 5000f, LayerMask.GetMask("terrain")))
+            if (!any || hit.point.y > height) { height = hit.point.y; any = true; }
+        return any;
     }
 }
 
@@ -211,12 +207,6 @@ public class EffectList
     public class EffectData
     {
         public GameObject m_prefab;
-        public bool m_enabled = true;
-        public int m_variant = -1;
-        public bool m_attach;
-        public bool m_inheritParentRotation;
-        public bool m_randomRotation;
-        public bool m_scale;
     }
 
     public EffectData[] m_effectPrefabs = new EffectData[0];
@@ -227,48 +217,17 @@ public class EffectList
         if (m_effectPrefabs == null) return created.ToArray();
         foreach (EffectData e in m_effectPrefabs)
         {
-            if (e == null || !e.m_enabled || e.m_prefab == null) continue;
-            if (variant >= 0 && e.m_variant >= 0 && e.m_variant != variant) continue;
-            Quaternion rot = e.m_randomRotation ? UnityEngine.Random.rotation : baseRot;
-            GameObject go = UnityEngine.Object.Instantiate(e.m_prefab, basePos, rot);
-            if (e.m_attach && baseParent != null)
-            {
-                go.transform.SetParent(baseParent, true);
-                if (e.m_inheritParentRotation) go.transform.rotation = baseParent.rotation;
-            }
-            if (e.m_scale) go.transform.localScale = go.transform.localScale * scale;
-            created.Add(go);
+            if (e == null || e.m_prefab == null) continue;
+            created.Add(UnityEngine.Object.Instantiate(e.m_prefab, basePos, baseRot));
         }
         return created.ToArray();
     }
 }
 
+// No pickable in the stand-in world has extra drops; the plug-in only clears the field.
 [Serializable]
 public class DropTable
 {
-    [Serializable]
-    public class DropData
-    {
-        public GameObject m_item;
-        public int m_stackMin = 1;
-        public int m_stackMax = 1;
-    }
-
-    public List<DropData> m_drops = new List<DropData>();
-    public float m_dropChance = 1f;
-
-    public List<KeyValuePair<GameObject, int>> GetDropList()
-    {
-        var list = new List<KeyValuePair<GameObject, int>>();
-        if (m_drops == null || UnityEngine.Random.value > m_dropChance) return list;
-        foreach (DropData d in m_drops)
-        {
-            if (d?.m_item == null) continue;
-            int n = UnityEngine.Random.Range(Mathf.Min(d.m_stackMin, d.m_stackMax), Mathf.Max(d.m_stackMin, d.m_stackMax) + 1);
-            if (n > 0) list.Add(new KeyValuePair<GameObject, int>(d.m_item, n));
-        }
-        return list;
-    }
 }
 
 public class Pickable : MonoBehaviour, Hoverable, Interactable
@@ -285,7 +244,6 @@ public class Pickable : MonoBehaviour, Hoverable, Interactable
     public GameObject m_hideWhenPicked;
     public float m_spawnOffset = 0.5f;
     public bool m_spawnOffsetLocalTransform;
-    public string m_overrideName = "";
 
     private ZNetView m_nview;
     private bool m_picked;
@@ -310,7 +268,6 @@ public class Pickable : MonoBehaviour, Hoverable, Interactable
     [MethodImpl(MethodImplOptions.NoInlining)]
     public string GetHoverName()
     {
-        if (!string.IsNullOrEmpty(m_overrideName)) return Localization.instance.Localize(m_overrideName);
         ItemDrop drop = m_itemPrefab != null ? m_itemPrefab.GetComponent<ItemDrop>() : null;
         return drop != null ? Localization.instance.Localize(drop.m_itemData.m_shared.m_name) : Utils.GetPrefabName(gameObject);
     }
@@ -358,10 +315,6 @@ public class Pickable : MonoBehaviour, Hoverable, Interactable
         int maxStack = itemDrop != null ? Mathf.Max(1, itemDrop.m_itemData.m_shared.m_maxStackSize) : 1;
         int offset = 0;
         for (int left = amount; left > 0; left -= maxStack) Drop(m_itemPrefab, offset++, Mathf.Min(left, maxStack));
-        if (m_extraDrops != null)
-        {
-            foreach (KeyValuePair<GameObject, int> kv in m_extraDrops.GetDropList()) Drop(kv.Key, offset++, kv.Value);
-        }
         m_picker = null;
         SetPicked(true);
     }

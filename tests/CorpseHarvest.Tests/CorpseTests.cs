@@ -94,7 +94,7 @@ namespace CorpseHarvest.Tests
             int drops = corpse.Nview.GetZDO().GetInt(ZDOVars.s_drops);
 
             corpse.Ragdoll.SpawnLoot(corpse.transform.position);
-            Assert.Equal(0, _w.GroundItems().Count);
+            Assert.Empty(_w.GroundItems());
             Assert.Equal(drops, corpse.Nview.GetZDO().GetInt(ZDOVars.s_drops));
 
             corpse.AllowSpawnNow();

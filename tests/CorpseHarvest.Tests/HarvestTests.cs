@@ -91,17 +91,19 @@ namespace CorpseHarvest.Tests
         [Fact]
         public void WeakKnifeAndStaleCorpseScaleTheYieldButNotTheTrophy()
         {
-            // Past its lifetime a corpse is at Freshness Min Yield (0.5); the flint knife gives 16/24.
-            _w.Run("give KnifeFlint", "tag KnifeFlint", "set Interaction / Corpse Lifetime = 3", "kill Troll");
+            // A sure ×4 jackpot, the flint knife's 16/24 and a stale corpse's 0.75 make exactly ×2
+            // (a fresh corpse would give ×2.67, no weak knife ×3); the loot is auto-looted at Knives 100.
+            _w.Player.GetSkills().SetSkillLevel(Skills.SkillType.Knives, 100f);
+            _w.Run("give KnifeFlint", "tag KnifeFlint", "set Jackpot / Jackpot Max Chance = 1",
+                "set Freshness / Freshness Min Yield = 0.75", "set Interaction / Corpse Lifetime = 3", "kill Troll");
             Dictionary<string, int> stash = _w.Stash(_w.Corpse("Troll"));
 
             string output = _w.Run("aim Troll", "use", "wait 10");
 
-            Assert.Contains("[message] Harvest complete (weak knife: 67% yield)", output);
-            Dictionary<string, int> ground = _w.GroundItems();
-            Assert.Equal(stash["TrophyFrostTroll"], ground["TrophyFrostTroll"]);
-            float expected = stash["TrollHide"] * (16f / 24f) * 0.5f;
-            Assert.InRange(ground["TrollHide"], (int)expected, (int)expected + 1);
+            Assert.Contains("[message] Harvest complete (yield ×4.0, weak knife: 67% yield)", output);
+            Dictionary<string, int> got = _w.Inventory();
+            Assert.Equal(stash["TrophyFrostTroll"], got["TrophyFrostTroll"]);
+            Assert.Equal(stash["TrollHide"] * 2, got["TrollHide"]);
         }
 
         [Fact]

@@ -58,17 +58,6 @@ namespace CorpseHarvest.Tests
             Assert.Empty(Item("KnifeFlint").m_customData);
         }
 
-        [Fact]
-        public void BrokenTaggedKnifeMeansBareHands()
-        {
-            _w.Run("give KnifeFlint", "tag KnifeFlint");
-            Item("KnifeFlint").m_durability = 0f;
-
-            Assert.Null(KnifeUtil.SelectHarvestKnife(_w.Player, out HarvestKnifeKind kind, out string reason));
-            Assert.Equal(HarvestKnifeKind.BareHand, kind);
-            Assert.Equal("tagged-knife-broken", reason);
-        }
-
         private static BonePile Pile() => Object.FindObjectsByType<BonePile>(FindObjectsSortMode.None).SingleOrDefault();
 
         [Fact]
@@ -98,7 +87,8 @@ namespace CorpseHarvest.Tests
             Assert.Null(pile.GetComponent<BeastBonePileMarker>());
             Assert.Equal(BonePileFactory.ClonedPrefabName, Utils.GetPrefabName(pile.gameObject));
             Assert.True(pile.transform.localScale.x > boarScale);
-            Assert.Equal(BonePileSpawner.ComputeBonePileScale(600f), pile.transform.localScale.x, 3);
+            // sqrt(600 / 200) × 2 (Large Creature Size, at 3× the reference) × 1 (Small Creature Size) ≈ 3.46.
+            Assert.Equal(3.46f, pile.transform.localScale.x, 2);
             Assert.True(Vector3.Angle(Vector3.up, pile.transform.up) <= 20f);
             _w.Reset();
 

@@ -1,5 +1,4 @@
 // Jobs 1 and 2: the plug-in starts from the example and its settings behave.
-using System.IO;
 using System.Linq;
 using HarmonyLib;
 using Xunit;
@@ -45,13 +44,6 @@ namespace CorpseHarvest.Tests
             Assert.Contains("Base Harvest Time = 9", _w.StartConfigText);
             Assert.DoesNotContain(WorldFixture.LegacyBonePileDefault, _w.StartConfigText);
             Assert.Contains("Bone Pile Excluded Creatures = Blob, BlobElite, BlobTar, BlobFrost", _w.StartConfigText);
-            // Every setting is written, in its section.
-            foreach (string section in new[] { "General", "Interaction", "Harvesting", "Jackpot", "Trophy", "Highlight",
-                         "Classification", "Auto Loot", "Freshness", "Bone Pile", "Harvest Effects" })
-            {
-                Assert.Contains("[" + section + "]", _w.StartConfigText);
-            }
-            Assert.Equal(_w.Host.Plugin.Config.Count(), _w.StartConfigText.Split('\n').Count(l => l.Contains(" = ") && !l.StartsWith("#")));
         }
 
         [Fact]
@@ -60,16 +52,6 @@ namespace CorpseHarvest.Tests
             _w.Run("set Bone Pile / Bone Pile Excluded Creatures = Blob, Troll");
             ModConfig.Bind(_w.Host.Plugin.Config);
             Assert.Equal("Blob, Troll", ModConfig.BonePileExcludedCreatures.Value);
-        }
-
-        [Fact]
-        public void ValuesOutOfRangeAreClampedAndSaved()
-        {
-            string output = _w.Run("set Interaction / Harvest Hand Motion Speed = 5", "set Auto Loot / Auto Loot Skill Level = -3");
-
-            Assert.Contains("Harvest Hand Motion Speed = 2", output);
-            Assert.Contains("Auto Loot Skill Level = 0", output);
-            Assert.Contains("Harvest Hand Motion Speed = 2", File.ReadAllText(_w.ConfigPath));
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // Stands in for BepInEx's bound settings (BepInEx.Configuration): a typed value with its default,
-// description and clamping, its text form in the .cfg file, and the change notification.
+// description and clamping, and its text form in the .cfg file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -74,15 +74,13 @@ namespace BepInEx.Configuration
     {
         private T _value;
 
-        public event EventHandler SettingChanged;
-
         internal ConfigEntry(ConfigFile configFile, ConfigDefinition definition, T defaultValue, ConfigDescription configDescription)
             : base(configFile, definition, typeof(T), defaultValue, configDescription)
         {
             _value = (T)DefaultValue;
         }
 
-        /// <summary>The value, clamped to the acceptable values; a change raises SettingChanged and saves the file.</summary>
+        /// <summary>The value, clamped to the acceptable values; a change saves the file.</summary>
         public T Value
         {
             get => _value;
@@ -91,7 +89,6 @@ namespace BepInEx.Configuration
                 value = ClampValue(value);
                 if (EqualityComparer<T>.Default.Equals(_value, value)) return;
                 _value = value;
-                SettingChanged?.Invoke(this, EventArgs.Empty);
                 OnSettingChanged(this);
             }
         }

@@ -20,9 +20,6 @@ namespace BepInEx.Configuration
 
         public string ConfigFilePath { get; }
 
-        /// <summary>Whether binding a setting or changing its value writes the file at once.</summary>
-        public bool SaveOnConfigSet { get; set; } = true;
-
         public ConfigFile(string configPath, bool saveOnInit)
         {
             if (configPath == null) throw new ArgumentNullException(nameof(configPath));
@@ -63,7 +60,7 @@ namespace BepInEx.Configuration
                     finally { _reloading = false; }
                 }
             }
-            if (SaveOnConfigSet) Save();
+            Save();
             return entry;
         }
 
@@ -124,7 +121,7 @@ namespace BepInEx.Configuration
 
         internal void OnSettingChanged(ConfigEntryBase entry)
         {
-            if (SaveOnConfigSet && !_reloading) Save();
+            if (!_reloading) Save();
         }
 
         public IEnumerator<KeyValuePair<ConfigDefinition, ConfigEntryBase>> GetEnumerator()
