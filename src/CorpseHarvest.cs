@@ -370,7 +370,6 @@ namespace CorpseHarvest
 
         public static void Tick()
         {
-            if (_globallyFailed) return;
             List<Player> players = Player.GetAllPlayers();
             if (players == null) return;
 
@@ -385,7 +384,8 @@ namespace CorpseHarvest
                 HarvestArmMotionRig rig = player.GetComponent<HarvestArmMotionRig>();
                 bool isLocal = player == Player.m_localPlayer;
 
-                if (kind != HarvestHandMotionKind.None)
+                // After a rig failure no rig starts, and every active one falls to the stop branch below.
+                if (kind != HarvestHandMotionKind.None && !_globallyFailed)
                 {
                     if (rig != null && rig.CurrentKind == kind) continue;
                     Animator animator = player.GetComponentInChildren<Animator>();

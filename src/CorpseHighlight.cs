@@ -88,6 +88,8 @@ namespace CorpseHarvest
                 var mat = r.sharedMaterial;
                 if (mat == null) continue;
 
+                // Cleared per renderer, so a colour set for an earlier renderer is not applied here too.
+                block.Clear();
                 string propName;
                 if (mat.HasProperty(EmissionId))
                 {

@@ -149,11 +149,14 @@ internal static class PickableToInventory
         int stack = pkg.ReadInt();
         Vector3 pos = pkg.ReadVector3();
         Player player = Player.m_localPlayer;
+        GameObject itemPrefab = ObjectDB.instance?.GetItemPrefab(hash);
         if (player == null)
         {
+            // The ground drop was already skipped, so with no local player (dead or respawning)
+            // the whole stack lands at the pick point.
+            if (itemPrefab != null) SpawnToGround(itemPrefab, stack, pos);
             return;
         }
-        GameObject itemPrefab = ObjectDB.instance?.GetItemPrefab(hash);
         if (itemPrefab == null)
         {
             ModLog.Warn($"PickableToInventory: delivery for unknown prefab hash {hash} discarded.");

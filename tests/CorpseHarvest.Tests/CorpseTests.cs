@@ -27,6 +27,10 @@ namespace CorpseHarvest.Tests
             Assert.Contains("text: Freshness 100%", look);
             Assert.Contains("tint: Hips _Color=" + Gold, look);
             Assert.Contains("Head _EmissionColor=" + Gold, look);
+            // Only the first colour property of each renderer's own material is overridden.
+            var block = new MaterialPropertyBlock();
+            _w.Corpse("Boar").Ragdoll.transform.Find("Head").GetComponent<Renderer>().GetPropertyBlock(block);
+            Assert.Equal(default, block.GetColor("_Color"));
 
             Assert.Contains("tint: none", _w.Run("set Highlight / Highlight Enabled = false", "look"));
             Assert.Contains("_Color=RGBA(1.000, 0.820, 0.300, 1.000)", _w.Run("set Highlight / Highlight Enabled = true",

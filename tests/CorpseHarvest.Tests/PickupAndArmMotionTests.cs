@@ -38,6 +38,20 @@ namespace CorpseHarvest.Tests
             _w.Run("give Flint 1600", "spawn RaspberryBush", "aim RaspberryBush", "use", "wait 0.2");
             Assert.False(_w.Inventory().ContainsKey("Raspberry"));
             Assert.Equal(3, _w.GroundItems()["Raspberry"]);
+
+            // A delivery that arrives while the picker is dead (no local player) drops all of it.
+            _w.Reset();
+            _w.Run("spawn RaspberryBush");
+            Player.m_localPlayer = null;
+            try
+            {
+                Object.FindObjectsByType<Pickable>(FindObjectsSortMode.None)[0].Interact(_w.Player, false, false);
+            }
+            finally
+            {
+                _w.Player.SetLocalPlayer();
+            }
+            Assert.Equal(3, _w.GroundItems()["Raspberry"]);
         }
 
         [Fact]
@@ -84,6 +98,26 @@ namespace CorpseHarvest.Tests
             Assert.Equal(0, PlayerZdo.GetInt("ch_armmotion"));
 
             FieldInfo failed = typeof(HarvestArmMotionSync).GetField("_globallyFailed", BindingFlags.NonPublic | BindingFlags.Static);
+            // Another player's unusable animator fails its rig, and the already-active local rig stops.
+            _w.Run("kill Boar", "aim Boar", "use", "wait 1");
+            var other = new GameObject("OtherPlayer");
+            other.AddComponent<ZNetView>();
+            other.AddComponent<Player>();
+            new GameObject("Visual").AddComponent<Animator>().transform.SetParent(other.transform, false);
+            other.GetComponent<ZNetView>().GetZDO().Set("ch_armmotion", (int)HarvestHandMotionKind.Workbench);
+            try
+            {
+                _w.Run("wait 0.2");
+                Assert.True((bool)failed.GetValue(null));
+                Assert.Equal(HarvestHandMotionKind.None, _w.Player.GetComponent<HarvestArmMotionRig>().CurrentKind);
+            }
+            finally
+            {
+                Object.Destroy(other);
+                failed.SetValue(null, false);
+            }
+            _w.Reset();
+
             Animator animator = _w.Player.GetComponentInChildren<Animator>();
             Avatar human = animator.avatar;
             HarvestArmMotionRig oldRig = _w.Player.GetComponent<HarvestArmMotionRig>();
