@@ -150,16 +150,16 @@ internal static class PickableToInventory
         Vector3 pos = pkg.ReadVector3();
         Player player = Player.m_localPlayer;
         GameObject itemPrefab = ObjectDB.instance?.GetItemPrefab(hash);
+        if (itemPrefab == null)
+        {
+            ModLog.Warn($"PickableToInventory: delivery for unknown prefab hash {hash} discarded.");
+            return;
+        }
         if (player == null)
         {
             // The ground drop was already skipped, so with no local player (dead or respawning)
             // the whole stack lands at the pick point.
-            if (itemPrefab != null) SpawnToGround(itemPrefab, stack, pos);
-            return;
-        }
-        if (itemPrefab == null)
-        {
-            ModLog.Warn($"PickableToInventory: delivery for unknown prefab hash {hash} discarded.");
+            SpawnToGround(itemPrefab, stack, pos);
             return;
         }
 

@@ -36,7 +36,8 @@ namespace CorpseHarvest.Tests
             Assert.Contains("_Color=RGBA(1.000, 0.820, 0.300, 1.000)", _w.Run("set Highlight / Highlight Enabled = true",
                 "set Highlight / Highlight Color = nonsense", "aim none", "aim Boar", "look"));
 
-            _w.Run("aim none");
+            // One more frame: the plug-in may update before the player's hover does.
+            _w.Run("aim none", "wait 0.1");
             Assert.All(_w.Corpse("Boar").GetComponentsInChildren<Renderer>(), r => Assert.False(r.HasPropertyBlock()));
         }
 
