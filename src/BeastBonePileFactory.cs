@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Jotunn.Managers;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
 namespace CorpseHarvest;

@@ -1,14 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using BepInEx;
-using BepInEx.Configuration;
 using HarmonyLib;
-using Jotunn.Configs;
-using Jotunn.Extensions;
-using Jotunn.Managers;
-using Jotunn.Utils;
 using UnityEngine;
 using UnityEngine.Animations;
 using UnityEngine.Playables;

@@ -1,8 +1,3 @@
-using BepInEx;
-using Jotunn.Configs;
-using Jotunn.Entities;
-using Jotunn.Managers;
-using Jotunn.Utils;
 using UnityEngine;
 
 namespace CorpseHarvest

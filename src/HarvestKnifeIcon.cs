@@ -7,7 +7,6 @@
  * sprite and the hotkey bar are looked up once and kept in static fields shared by every call.
  */
 using HarmonyLib;
-using Jotunn.Managers;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
-using System;
 using BepInEx.Configuration;
-using Jotunn.Configs;
 using Jotunn.Extensions;
 using UnityEngine;
 

@@ -1,21 +1,11 @@
 // Stands in for Jotunn's small pieces the plug-in names: its GUID, the network-compatibility
-// attribute, the config binding helper and the config manager's attributes class. Jotunn.Configs
-// is declared only because the plug-in imports it.
+// attribute, the config binding helper and the config manager's attributes class.
 using System;
 using BepInEx.Configuration;
 
 namespace Jotunn
 {
     public static class Main { public const string ModGuid = "com.jotunn.jotunn"; }
-}
-
-namespace Jotunn.Configs
-{
-    // Nothing from this namespace is used; the plug-in only imports it, and a namespace is seen
-    // from another assembly only through a type in it.
-    internal static class NamespaceMarker
-    {
-    }
 }
 
 namespace Jotunn.Utils

@@ -1,22 +1,11 @@
-// Stands in for Jotunn's prefab manager (Jotunn.Managers.PrefabManager) and its custom-prefab
-// record (Jotunn.Entities.CustomPrefab): clones kept inactive, prefabs registered into the game's
-// scene, a by-name lookup over loaded objects, and the "vanilla prefabs available" event.
+// Stands in for Jotunn's prefab manager (Jotunn.Managers.PrefabManager): clones kept inactive,
+// prefabs registered into the game's scene, a by-name lookup over loaded objects, and the
+// "vanilla prefabs available" event.
 using System;
 using System.Collections.Generic;
 using BepInEx.Logging;
-using Jotunn.Entities;
 using UnityEngine;
 using Object = UnityEngine.Object;
-
-namespace Jotunn.Entities
-{
-    public class CustomPrefab
-    {
-        public GameObject Prefab { get; }
-
-        public CustomPrefab(GameObject prefab) => Prefab = prefab;
-    }
-}
 
 namespace Jotunn.Managers
 {
@@ -30,7 +19,7 @@ namespace Jotunn.Managers
         /// <summary>Raised once the game's own prefabs can be looked up.</summary>
         public static event Action OnVanillaPrefabsAvailable;
 
-        private readonly List<CustomPrefab> _prefabs = new List<CustomPrefab>();
+        private readonly List<GameObject> _prefabs = new List<GameObject>();
         private GameObject _container;
 
         /// <summary>Inactive parent of every clone, so a clone's components never wake up.</summary>
@@ -70,13 +59,13 @@ namespace Jotunn.Managers
             }
             foreach (var p in _prefabs)
             {
-                if (p.Prefab != null && p.Prefab.name == prefab.name)
+                if (p != null && p.name == prefab.name)
                 {
                     Log.LogWarning($"Prefab '{prefab.name}' already added.");
                     return;
                 }
             }
-            _prefabs.Add(new CustomPrefab(prefab));
+            _prefabs.Add(prefab);
             if (ZNetScene.instance != null)
             {
                 ZNetScene.instance.m_prefabs.Add(prefab);
@@ -88,7 +77,7 @@ namespace Jotunn.Managers
         public GameObject GetPrefab(string name)
         {
             foreach (var p in _prefabs)
-                if (p.Prefab != null && p.Prefab.name == name) return p.Prefab;
+                if (p != null && p.name == name) return p;
             return Cache.GetPrefab<GameObject>(name);
         }
 
