@@ -72,8 +72,7 @@ internal static class BonePileSpawner
 
     if (useBeast)
     {
-      var picked = BeastBonePileFactory.PickRandom(out beastCorrectionFactor, out var beastSourceName);
-      clonedPrefab = picked;
+      clonedPrefab = BeastBonePileFactory.PickRandom(out beastCorrectionFactor, out var beastSourceName);
       beastExtraMult = ModConfig.BeastBonePileSize != null
           ? Mathf.Clamp(ModConfig.BeastBonePileSize.Value, 0.25f, 4f)
           : 1f;
@@ -143,11 +142,11 @@ internal static class BonePileSpawner
     var nview = go.GetComponent<ZNetView>();
     if (nview != null && nview.IsValid())
     {
-      var piece = nview.GetZDO();
-      if ( piece is not null )
+      var zdo = nview.GetZDO();
+      if (zdo is not null)
       {
-        piece.SetPosition( finalPos );
-        piece.SetRotation( rotation );
+        zdo.SetPosition(finalPos);
+        zdo.SetRotation(rotation);
       }
     }
 
@@ -260,12 +259,11 @@ internal static class BonePileSpawner
         ? Mathf.Clamp(ModConfig.BonePileLargeCreatureSize.Value, 1f, 4f)
         : 2f;
 
-    var referenceHealth = reference;
     var maxHealth = reference * 3f;
-    if (baseHealth <= referenceHealth) return 1f;
+    if (baseHealth <= reference) return 1f;
     if (baseHealth >= maxHealth) return target;
 
-    var t = (baseHealth - referenceHealth) / (maxHealth - referenceHealth);
+    var t = (baseHealth - reference) / (maxHealth - reference);
     return Mathf.Lerp(1f, target, t);
   }
 
@@ -280,12 +278,11 @@ internal static class BonePileSpawner
         ? Mathf.Clamp(ModConfig.BonePileSmallCreatureSize.Value, 0.5f, 3f)
         : 1.5f;
 
-    var referenceHealth = reference;
     var maxHealth = reference * 3f;
-    if (baseHealth <= referenceHealth) return target;
+    if (baseHealth <= reference) return target;
     if (baseHealth >= maxHealth) return 1f;
 
-    var t = (baseHealth - referenceHealth) / (maxHealth - referenceHealth);
+    var t = (baseHealth - reference) / (maxHealth - reference);
     return Mathf.Lerp(target, 1f, t);
   }
 

@@ -388,7 +388,7 @@ public class CorpseInteraction : MonoBehaviour, Hoverable, Interactable
         int count = 0;
         int fallbackShapes = 0;              // bones without a clonable collider (sphere fallback)
         bool anyDeviation = false;           // any shape/scale mismatch -> safety-net sphere needed
-        bool safetyNetDone = false;
+        bool layerCheckLogged = false;
         float maxRatioDev = 0f;
         float maxCenterDiff = 0f;
         float minBoneScale = float.MaxValue;
@@ -447,9 +447,9 @@ public class CorpseInteraction : MonoBehaviour, Hoverable, Interactable
                 }
 
                 // Log the layer collision setting once (diagnostics).
-                if (!safetyNetDone && src != null)
+                if (!layerCheckLogged && src != null)
                 {
-                    safetyNetDone = true;
+                    layerCheckLogged = true;
                     int sl = src.gameObject.layer;
                     bool ignore = Physics.GetIgnoreLayerCollision(sl, proxyLayer);
                     ModLog.Diag($"layer check '{gameObject.name}': bone layer='{LayerMask.LayerToName(sl)}' " +

@@ -50,7 +50,7 @@ namespace CorpseHarvest
                 return null;
             }
 
-            if (KnifeUtil.IsBroken(taggedKnife))
+            if (IsBroken(taggedKnife))
             {
                 bareHandReason = "tagged-knife-broken";
                 return null;

@@ -130,8 +130,7 @@ internal static class PickableToInventory
         foreach (ZNet.PlayerInfo info in ZNet.instance.GetPlayerList())
         {
             // Matches the picker through the user id held in the character's ZDOID.
-            var zdoid = info.m_characterID;
-            if (zdoid.UserID == senderPeerId)
+            if (info.m_characterID.UserID == senderPeerId)
             {
                 return true;
             }

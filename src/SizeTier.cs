@@ -73,9 +73,9 @@ internal static class ToughCreatureTiers
         // Example: required 40 and dealt 20 gives 0.5. With a floor of 0.6 the result rises to
         // 0.6, and dealt 60 caps at 1.
         float floor = ModConfig.WeakKnifeMinYield != null
-            ? UnityEngine.Mathf.Clamp01(ModConfig.WeakKnifeMinYield.Value)
+            ? Mathf.Clamp01(ModConfig.WeakKnifeMinYield.Value)
             : 0f;
-        return UnityEngine.Mathf.Clamp(currentDamage / requiredDamage, floor, 1f);
+        return Mathf.Clamp(currentDamage / requiredDamage, floor, 1f);
     }
 
     /// <summary>
