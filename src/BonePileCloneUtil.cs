@@ -36,7 +36,7 @@ internal static class BonePileCloneUtil
         if (!diagLoggedFirstCollider)
         {
           diagLoggedFirstCollider = true;
-          ModLog.Diag($"{diagLabel}: original collider layer='{LayerMask.LayerToName(col.gameObject.layer)}' -> forcing to 'piece_nonsolid' (aim/E-key interact still work there; see StripToVisualAndCollision comment for what is/isn't decompile-confirmed)");
+          ModLog.Diag($"{diagLabel}: original collider layer='{LayerMask.LayerToName(col.gameObject.layer)}' -> forcing to 'piece_nonsolid' (aim/E-key interact still work there)");
         }
         col.gameObject.layer = PieceNonSolidLayer;
         col.isTrigger = false;

@@ -150,7 +150,7 @@ namespace CorpseHarvest
         {
             if (_builtOk) return;
             if (realAnimator == null) throw new InvalidOperationException("HarvestArmMotionRig: missing animator");
-            if (!realAnimator.isHuman) throw new InvalidOperationException("HarvestArmMotionRig: player Animator is not Humanoid (GetBoneTransform unusable) -> name-based bone fallback not implemented, see report");
+            if (!realAnimator.isHuman) throw new InvalidOperationException("HarvestArmMotionRig: player Animator is not Humanoid (GetBoneTransform unusable) -> name-based bone fallback not implemented");
 
             var sw = System.Diagnostics.Stopwatch.StartNew();
             _hiddenRoot = new GameObject("CorpseHarvest_HiddenArmRig");

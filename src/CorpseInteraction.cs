@@ -113,7 +113,7 @@ public class CorpseInteraction : MonoBehaviour, Hoverable, Interactable
             zdo.Set("ch_trophyhash", trophyHash);
             zdo.Set("ch_trophypct", trophyPct);
 
-            // Hit-Fx prefab hashes captured at death for the Fresh-phase idle playback.
+            // Hit-Fx prefab hashes captured at death for the harvest effect pulses.
             // Prefabs with sound or camera shake are skipped.
             int hitFxCount = 0;
             var hitEffects = c.m_hitEffects;
@@ -695,7 +695,7 @@ public class CorpseInteraction : MonoBehaviour, Hoverable, Interactable
         ModLog.Diag($"progress '{gameObject.name}': saved {fraction * 100f:0}% (was {saved * 100f:0}%)");
     }
 
-    /// <summary>Hit-Fx prefab hashes captured at the creature's death (Fresh-phase idle playback). Empty if unstamped.</summary>
+    /// <summary>Hit-Fx prefab hashes captured at the creature's death (harvest effect pulses). Empty if unstamped.</summary>
     public int[] HitEffectHashes()
     {
         if (Nview == null || !Nview.IsValid()) return Array.Empty<int>();

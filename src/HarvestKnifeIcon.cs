@@ -39,7 +39,7 @@ namespace CorpseHarvest
         private static bool _loggedGridSlotLayout;
         private static bool _loggedHotbarSlotLayout;
 
-        /// <summary>Call each LateUpdate. Cheap: badge Transforms are created once per distinct slot
+        /// <summary>Call every frame. Cheap: badge Transforms are created once per distinct slot
         /// instance.</summary>
         public static void Tick()
         {

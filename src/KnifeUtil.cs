@@ -6,7 +6,7 @@
 namespace CorpseHarvest
 {
     /// <summary>
-    /// Harvest-knife detection + backpack tagging: the harvest knife is ONLY the knife the player
+    /// Harvest-knife detection: the harvest knife is ONLY the knife the player
     /// tagged (m_customData); no tagged knife → bare-hand.
     /// </summary>
     internal static class KnifeUtil
