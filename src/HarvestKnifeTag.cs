@@ -2,7 +2,6 @@
  * Marks the harvest knife with an entry in the item's m_customData. Toggle keeps at most one
  * marked item in an inventory, and the badge and knife selection find that item again.
  */
-
 namespace CorpseHarvest
 {
     /// <summary>

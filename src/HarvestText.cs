@@ -4,7 +4,6 @@
  * strings. Lines meant to be added to hover or tooltip text start with a newline and carry
  * rich-text color tags.
  */
-
 namespace CorpseHarvest
 {
     /// <summary>

@@ -2,7 +2,6 @@
  * Decides which items count as knives and picks the harvesting knife: only a tagged, unbroken item
  * from the player's inventory, otherwise bare hand with a short reason string.
  */
-
 namespace CorpseHarvest
 {
     /// <summary>
